@@ -1,0 +1,16 @@
+using Npgsql;
+using System.Data.Entity;
+
+namespace SELMELIN.Api.Models
+{
+    public class NpgSqlConfiguration : DbConfiguration
+    {
+        public NpgSqlConfiguration()
+        {
+            var InvariantName = "Npgsql";
+            SetProviderFactory(InvariantName, NpgsqlFactory.Instance);
+            SetProviderServices(InvariantName, NpgsqlServices.Instance);
+            SetDefaultConnectionFactory(new NpgsqlConnectionFactory());
+        }
+    }
+}
