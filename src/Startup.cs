@@ -3,7 +3,6 @@ using System.Web.Http;
 using System.Configuration;
 
 using Microsoft.Owin;
-using Microsoft.AspNet.Identity.EntityFramework;
 using Owin;
 
 using SELMELIN.Data;

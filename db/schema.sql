@@ -1,0 +1,56 @@
+-- The back end's tables: the plainest columns the code needs. Loaded by start.sh into a new database.
+
+create table company (
+    company_id serial primary key,
+    uid text not null unique,
+    name text not null default ''
+);
+
+create table person (
+    person_id serial primary key,
+    username text not null unique,
+    password_hash text not null default '',
+    email text,
+    first_name text,
+    last_name text,
+    mobile text,
+    timezone_id int,
+    default_pharmacy_id int,
+    default_mobile_language_id int,
+    min_favorite_pharmacy int,
+    gender text,
+    skin_type int,
+    favorite int,
+    preferences text,
+    interestedin int,
+    birthdate timestamp,
+    employee_code text,
+    device_type text,
+    device_token text
+);
+
+create table company_person (
+    company_id int not null references company,
+    person_id int not null references person,
+    primary key (company_id, person_id)
+);
+
+create table store (
+    store_id serial primary key,
+    company_id int not null references company,
+    name text not null default '',
+    description text
+);
+
+create table role (
+    role_id serial primary key,
+    company_id int references company,
+    description text not null default ''
+);
+
+create table store_person (
+    store_id int not null references store,
+    person_id int not null references person,
+    role_id int references role,
+    primary key (store_id, person_id)
+);
