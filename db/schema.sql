@@ -1,5 +1,11 @@
 -- The back end's tables: the plainest columns the code needs. Loaded by start.sh into a new database.
 
+create table timezone (
+    timezone_id serial primary key,
+    code text not null,
+    name text not null default ''
+);
+
 create table company (
     company_id serial primary key,
     uid text not null unique,
@@ -53,4 +59,13 @@ create table store_person (
     person_id int not null references person,
     role_id int references role,
     primary key (store_id, person_id)
+);
+
+create table item_cart (
+    item_cart_id serial primary key,
+    company_id int not null references company,
+    person_id int not null references person,
+    item_id int not null,
+    quantity int not null default 1,
+    created_date timestamp not null default now()
 );
