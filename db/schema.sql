@@ -25,10 +25,10 @@ create table person (
     default_mobile_language_id int,
     min_favorite_pharmacy int,
     gender text,
-    skin_type int,
-    favorite int,
+    skin_type int not null default 0,
+    favorite int not null default 0,
     preferences text,
-    interestedin int,
+    interestedin int not null default 0,
     birthdate timestamp,
     employee_code text,
     device_type text,
@@ -68,4 +68,81 @@ create table item_cart (
     item_id int not null,
     quantity int not null default 1,
     created_date timestamp not null default now()
+);
+
+-- Profile, addresses, notifications and wallet (ProfileController, MyAppNotificationController, MyWalletController)
+
+create table person_image (
+    person_id int primary key references person,
+    image bytea not null,
+    image_thumbnail bytea not null
+);
+
+create table member_custom_field (
+    custom_field_id serial primary key,
+    company_id int not null references company,
+    name text not null
+);
+
+create table member_custom_field_value (
+    custom_field_id int not null references member_custom_field,
+    person_id int not null references person,
+    value text,
+    primary key (custom_field_id, person_id)
+);
+
+create table user_favourite_poi (
+    person_id int not null references person,
+    company_id int not null references company,
+    poi_id int not null,
+    primary key (person_id, company_id, poi_id)
+);
+
+create table user_address (
+    user_address_id serial primary key,
+    company_id int not null references company,
+    person_id int not null references person,
+    name text,
+    address text,
+    city text,
+    postcode text,
+    country text,
+    phone text,
+    is_default boolean not null default false
+);
+
+create table marketplace_order (
+    marketplace_order_id serial primary key,
+    company_id int not null references company,
+    person_id int not null references person,
+    order_date timestamp not null default now()
+);
+
+create table wallet_entry (
+    wallet_entry_id serial primary key,
+    company_id int not null references company,
+    person_id int not null references person,
+    points numeric(12,2) not null,
+    description text,
+    entry_date timestamp not null default now()
+);
+
+create table mobileapp_background_notification_queue (
+    id serial primary key,
+    company_id int not null references company,
+    person_id int not null references person,
+    title text,
+    message text,
+    status int not null default 0,
+    create_date timestamp not null default now()
+);
+
+create table push_queue (
+    push_id serial primary key,
+    company_id int not null references company,
+    person_id int not null references person,
+    title text,
+    message text,
+    status int not null default 0,
+    create_date timestamp not null default now()
 );

@@ -10,16 +10,11 @@ using SELMELIN.Data;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.Services.MobileApp;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Account;
-using SELMELIN.POCOs.ExtensionMethods;
 using SELMELIN.POCOs.MobileApp;
-using SELMELIN.POCOs.Nedadmin;
-using Swashbuckle.Swagger.Annotations;
 using System.Configuration;
 using System.Collections.Generic;
 using System.Web.Http;
 using System.Web.Http.Description;
-using SELMELIN.POCOs.Grid;
 using BTInfra.Security.Hash;
 using System.Security;
 

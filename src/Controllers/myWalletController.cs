@@ -11,19 +11,10 @@ namespace SELMELIN.Api.Controllers
     using Newtonsoft.Json;
 
     using POCOs;
-    using POCOs.Constants;
-    using POCOs.ScoreCards;
-    using POCOs.ThreeSixty;
-    using POCOs.Workspace;
-    using POCOs.Submissions;
 
     using SELMELIN.Data;
     using SELMELIN.Data.Entity;
-    using SELMELIN.Data.Helpers;
     using SELMELIN.Data.Services;
-    using SELMELIN.Data.Services.Meetings;
-    using SELMELIN.Data.ThreeSixty;
-    using SELMELIN.Data.Workspace;
     using SELMELIN.POCOs.MyWallet.MyWalletEnteries;
     using System.Web.Http.Description;
     using SELMELIN.Data.Services.MyWallet.MyWalletEnteries;
