@@ -69,3 +69,53 @@ create table item_cart (
     quantity int not null default 1,
     created_date timestamp not null default now()
 );
+
+-- Scorecard and SPIF imports
+create table scorecard_import_token (
+    token uuid primary key default gen_random_uuid(),
+    company_id int not null,
+    created timestamp not null default now()
+);
+
+create table scorecard_import_stage (
+    token uuid not null references scorecard_import_token,
+    company_id int not null,
+    kpi_code text not null,
+    store_code text not null,
+    period timestamp not null,
+    value numeric not null,
+    primary key (token, kpi_code, store_code, period)
+);
+
+create table scorecard_value (
+    company_id int not null,
+    kpi_code text not null,
+    store_code text not null,
+    period timestamp not null,
+    value numeric not null,
+    primary key (company_id, kpi_code, store_code, period)
+);
+
+create table spif_import_token (
+    token uuid primary key default gen_random_uuid(),
+    created timestamp not null default now()
+);
+
+create table spif_import_stage (
+    token uuid not null references spif_import_token,
+    company_id int not null,
+    spif_code text not null,
+    employee_code text not null,
+    period timestamp not null,
+    amount numeric not null,
+    primary key (token, spif_code, employee_code, period)
+);
+
+create table spif_value (
+    company_id int not null,
+    spif_code text not null,
+    employee_code text not null,
+    period timestamp not null,
+    amount numeric not null,
+    primary key (company_id, spif_code, employee_code, period)
+);

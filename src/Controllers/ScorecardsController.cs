@@ -7,11 +7,7 @@ using Microsoft.Web.Http;
 
 using Newtonsoft.Json;
 
-using SELMELIN.POCOs.Workspace.Messages;
-using SELMELIN.POCOs.ScoreCards.Temp;
 using SELMELIN.POCOs.ScorecardsNew;
-using SELMELIN.POCOs.Utils;
-using SELMELIN.POCOs.Workspace;
 using SELMELIN.Data.Services;
 using Microsoft.AspNet.Identity.Owin;
  
