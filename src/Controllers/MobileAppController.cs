@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
 using System.Web.Http;
 using BTInfra.Security.Hash;
@@ -10,35 +11,18 @@ using System.Threading;
 using SELMELIN.API.Results;
 using SELMELIN.Data.Entity;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Controls;
-using SELMELIN.POCOs.Converters;
-using SELMELIN.POCOs.ExtensionMethods;
-using SELMELIN.POCOs.Grid;
-using SELMELIN.POCOs.Nedadmin;
-using SELMELIN.POCOs.Pharmimport;
-using SELMELIN.POCOs.DTO.Pharmimport;
-using SELMELIN.POCOs.Magazine;
 using Microsoft.AspNet.Identity;
 using Microsoft.Web.Http;
 using QRCoder;
 using SELMELIN.Data;
-using Swashbuckle.Swagger.Annotations;
 using System.Web.Http.Description;
-using SELMELIN.POCOs.DTO.Account;
-using Microsoft.Owin.Security;
 using Microsoft.AspNet.Identity.Owin;
-using Microsoft.Owin.Security.Cookies;
-using Microsoft.Owin.Security.OAuth;
-using SELMELIN.POCOs.DTO;
 using SELMELIN.Data.Services.Magazine;
-using SELMELIN.Data.ReasoningRepository;
-using SELMELIN.POCOs.DTO.Reasoning;
 using System.Net.Http;
 using static System.String;
 using SELMELIN.POCOs.MobileApp;
 using SELMELIN.Data.Services.MobileApp;
 using SELMELIN.Data.Services.MobileApp.Language;
-using SELMELIN.POCOs.Enums;
 
 namespace SELMELIN.Api.Controllers
 {
@@ -250,5 +234,47 @@ namespace SELMELIN.Api.Controllers
             }
         }
 
+        /// <summary>Signs a person of a company in and answers the token with the person's details.</summary>
+        [HttpPost]
+        [AllowAnonymous]
+        [Route("api/v{version:apiVersion}/MobileApp/login")]
+        public object Login(LoginCreds creds)
+        {
+            try
+            {
+                if (creds == null || IsNullOrWhiteSpace(creds.username) || IsNullOrWhiteSpace(creds.password) || IsNullOrWhiteSpace(creds.companyuid))
+                    return Request.CreateResponse(HttpStatusCode.BadRequest, "username, password and companyuid are required");
+
+                var companyMng = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
+                int company_id = companyMng.getCompanyIDByUID(creds.companyuid);
+                SELMELIN.Data.EntityModels.person user = null;
+                string token = company_id == 0 ? null : HttpContext.Current.GetOwinContext().Get<ApplicationSignInManager>().PasswordSignIn(creds.username, creds.password, company_id, out user);
+                if (token == null)
+                    return Request.CreateResponse(HttpStatusCode.Unauthorized, "Invalid username, password or company");
+
+                if (!IsNullOrEmpty(creds.device_token))
+                    HttpContext.Current.GetOwinContext().Get<ApplicationUserManager>().UpdateDevice(user.person_id, creds.device_type, creds.device_token);
+                var store = personMng.GetStoresByPersonID(company_id, user.person_id).FirstOrDefault();
+                var language = mobileLanguageService.GetMobileLanguages().FirstOrDefault(l => l.mobile_language_id == user.default_mobile_language_id);
+                return new MobileUserInformation
+                {
+                    token = token,
+                    username = user.username,
+                    fullname = (user.first_name + " " + user.last_name).Trim(),
+                    store_id = store == null ? 0 : store.store_id,
+                    default_mobile_language_id = language == null ? 0 : language.mobile_language_id,
+                    default_mobile_language_code = language == null ? null : language.code,
+                    default_mobile_language_title = language == null ? null : language.title
+                };
+            }
+            catch (Exception ex)
+            {
+                var msg = "ERROR: ";
+                msg += ex.Message;
+                if (ex.InnerException != null)
+                    msg += ex.InnerException.Message;
+                throw new HttpResponseException(Request.CreateResponse(HttpStatusCode.InternalServerError, msg));
+            }
+        }
     }
 }
