@@ -83,9 +83,10 @@ namespace SELMELIN.Data
             return thumbnail == null ? null : new MemoryStream(thumbnail);
         }
 
-        public Person GetPeoplename(int? person_id)
+        /// <summary>The name of the pharmacy (POI) with that id, as first_name; null when there is none.</summary>
+        public Person GetPeoplename(int? poi_id)
         {
-            return Query<Person>("select person_id, first_name, last_name from person where person_id = @person_id", new { person_id }).FirstOrDefault();
+            return Query<Person>("select name as first_name from poi where poi_id = @poi_id", new { poi_id }).FirstOrDefault();
         }
 
         public int Getorderbyuser(int person_id)

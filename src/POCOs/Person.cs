@@ -1,10 +1,8 @@
 namespace SELMELIN.POCOs
 {
-    /// <summary>A person's name (PersonManager.GetPeoplename).</summary>
+    /// <summary>A name (PersonManager.GetPeoplename: the default pharmacy's).</summary>
     public class Person
     {
-        public int person_id { get; set; }
         public string first_name { get; set; }
-        public string last_name { get; set; }
     }
 }
