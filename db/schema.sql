@@ -69,3 +69,53 @@ create table item_cart (
     quantity int not null default 1,
     created_date timestamp not null default now()
 );
+
+-- App configuration, home page and events
+create table app_configuration_settings (
+    settings_id serial primary key,
+    company_id int not null references company,
+    is_default boolean not null default true,
+    ios_minimum_version_required text,
+    app_display_name text,
+    icon text,
+    logo text,
+    support_email text,
+    min_favorite_pharmacy int not null default 0
+);
+
+create table home_page_item (
+    item_id serial primary key,
+    company_id int not null references company,
+    title text not null default '',
+    description text,
+    link_url text,
+    sort_order int not null default 0,
+    image bytea
+);
+
+create table event_category (
+    category_id serial primary key,
+    company_id int not null references company,
+    parent_id int references event_category,
+    name text not null default '',
+    sort_order int not null default 0
+);
+
+create table mag_event (
+    event_id serial primary key,
+    company_id int not null references company,
+    category_id int not null references event_category,
+    title text not null default '',
+    description text,
+    location text,
+    start_date timestamptz not null,
+    end_date timestamptz,
+    status int not null default 1
+);
+
+create table mag_event_participant (
+    event_id int not null references mag_event,
+    person_id int not null references person,
+    participate boolean not null,
+    primary key (event_id, person_id)
+);
