@@ -69,3 +69,60 @@ create table item_cart (
     quantity int not null default 1,
     created_date timestamp not null default now()
 );
+
+-- Questionnaires: questionnaires of a company, shown to the people of the stores they are assigned to; mobile answers
+create table questionnaire (
+    questionnaire_id serial primary key,
+    company_id int not null references company,
+    name text not null default '',
+    description text,
+    active boolean not null default true
+);
+
+create table questionnaire_store (
+    questionnaire_id int not null references questionnaire,
+    store_id int not null references store,
+    primary key (questionnaire_id, store_id)
+);
+
+create table questionnaire_section (
+    section_id serial primary key,
+    questionnaire_id int not null references questionnaire,
+    title text not null default '',
+    sort_order int not null default 0
+);
+
+create table questionnaire_question (
+    question_id serial primary key,
+    section_id int not null references questionnaire_section,
+    text text not null default '',
+    question_type text not null default 'choice',
+    required boolean not null default false,
+    sort_order int not null default 0
+);
+
+create table questionnaire_option (
+    option_id serial primary key,
+    question_id int not null references questionnaire_question,
+    text text not null default '',
+    score numeric not null default 0,
+    sort_order int not null default 0
+);
+
+create table questionnaire_answer (
+    questionnaire_answer_id serial primary key,
+    mobile_answer_id uuid not null unique,
+    questionnaire_id int not null references questionnaire,
+    company_id int not null references company,
+    person_id int not null references person,
+    store_id int references store,
+    score numeric not null default 0,
+    created_date timestamp not null default now()
+);
+
+create table questionnaire_answer_detail (
+    questionnaire_answer_id int not null references questionnaire_answer,
+    question_id int not null references questionnaire_question,
+    option_id int references questionnaire_option,
+    value text
+);

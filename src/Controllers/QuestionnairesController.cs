@@ -4,7 +4,6 @@ using SELMELIN.Data;
 using SELMELIN.Data.Entity;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.Enums;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity.Migrations;
@@ -107,7 +106,7 @@ namespace SELMELIN.Api.Controllers
             {
                 // Get the Path to the Cache Folder (where we are going to put the zip file)
                 string filePath = null;
-                string _tempFolderPath = HostingEnvironment.MapPath(@"~\zipCache");
+                string _tempFolderPath = HostingEnvironment.MapPath("~/zipCache");
 
                 // Check that the Cache Folder exists - if not create it
                 if (!Directory.Exists(_tempFolderPath))
@@ -174,7 +173,7 @@ namespace SELMELIN.Api.Controllers
             {
                 // Get the Path to the Cache Folder (where we are going to put the zip file)
                 string filePath = null;
-                string _tempFolderPath = HostingEnvironment.MapPath(@"~\zipCache");
+                string _tempFolderPath = HostingEnvironment.MapPath("~/zipCache");
 
                 // Check that the Cache Folder exists - if not create it
                 if (!Directory.Exists(_tempFolderPath))

@@ -34,5 +34,25 @@ namespace SELMELIN.Data
                 "where s.company_id = @company_id and sp.person_id = @person_id order by s.store_id",
                 new { company_id, person_id });
         }
+
+        /// <summary>The active questionnaires of a company assigned to one of the person's stores.</summary>
+        public List<QuestionnaireHeader> GetAvailableQuestionnairesHeaders(int person_id, int company_id)
+        {
+            return AvailableQuestionnairesHeaders("", new { person_id, company_id });
+        }
+
+        public List<QuestionnaireHeader> GetAvailableQuestionnairesHeadersById(int person_id, int company_id, int questionnaire_id)
+        {
+            return AvailableQuestionnairesHeaders(" and q.questionnaire_id = @questionnaire_id", new { person_id, company_id, questionnaire_id });
+        }
+
+        private List<QuestionnaireHeader> AvailableQuestionnairesHeaders(string filter, object parameters)
+        {
+            return Query<QuestionnaireHeader>(
+                "select q.questionnaire_id, q.name, q.description from questionnaire q where q.company_id = @company_id and q.active" + filter +
+                " and exists (select 1 from questionnaire_store qs join store_person sp on sp.store_id = qs.store_id " +
+                "where qs.questionnaire_id = q.questionnaire_id and sp.person_id = @person_id) order by q.questionnaire_id",
+                parameters);
+        }
     }
 }
