@@ -47,7 +47,7 @@ namespace SELMELIN.Data
             return Scalar<int>("select questionnaire_answer_id from questionnaire_answer where mobile_answer_id = @mobile_answer_id", new { mobile_answer_id });
         }
 
-        /// <summary>Stores a mobile answer and its question answers in one statement; its score is the sum of the chosen options' scores.</summary>
+        /// <summary>Stores a mobile answer and its question answers in one statement (option id 0 for none); its score is the sum of the chosen options' scores.</summary>
         public EvaluationAnswerSubmitResponse CreateMobileEvaluationAnswer(MobileEvaluationAnswerDTO data, int person_id, int company_id)
         {
             var answers = data.answers ?? new List<MobileQuestionAnswerDTO>();
@@ -56,7 +56,7 @@ namespace SELMELIN.Data
                 "select @mobile_answer_id, @questionnaire_id, @company_id, @person_id, cast(@store_id as int), coalesce(sum(o.score), 0) " +
                 "from unnest(@option_ids) x(option_id) left join questionnaire_option o on o.option_id = x.option_id returning questionnaire_answer_id, score), " +
                 "d as (insert into questionnaire_answer_detail (questionnaire_answer_id, question_id, option_id, value) " +
-                "select a.questionnaire_answer_id, x.question_id, x.option_id, x.value from a, unnest(@question_ids, @option_ids, @values) x(question_id, option_id, value)) " +
+                "select a.questionnaire_answer_id, x.question_id, nullif(x.option_id, 0), x.value from a, unnest(@question_ids, @option_ids, @values) x(question_id, option_id, value)) " +
                 "select questionnaire_answer_id, score from a",
                 new
                 {
@@ -66,7 +66,7 @@ namespace SELMELIN.Data
                     person_id,
                     data.store_id,
                     question_ids = answers.Select(x => x.question_id).ToArray(),
-                    option_ids = answers.Select(x => x.option_id).ToArray(),
+                    option_ids = answers.Select(x => x.option_id ?? 0).ToArray(),
                     values = answers.Select(x => x.value).ToArray()
                 }).Single();
             return new EvaluationAnswerSubmitResponse(true, stored.score, "Answer saved") { questionnaire_answer_id = stored.questionnaire_answer_id };
