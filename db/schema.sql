@@ -70,6 +70,42 @@ create table item_cart (
     created_date timestamp not null default now()
 );
 
+-- Mobile app: points of interest, languages, notification preferences
+create table poi (
+    poi_id serial primary key,
+    company_id int not null references company,
+    name text not null default '',
+    address text,
+    postcode text,
+    location text,
+    latitude double precision,
+    longitude double precision,
+    phone text
+);
+
+create table mobile_language (
+    mobile_language_id serial primary key,
+    code text not null,
+    title text not null default ''
+);
+
+create table mobile_language_translation (
+    translation_id serial primary key,
+    company_id int not null references company,
+    mobile_language_id int not null references mobile_language,
+    key text not null,
+    value text,
+    modified_date timestamp not null default now()
+);
+
+create table notification_preference (
+    person_id int not null references person,
+    company_id int not null references company,
+    notification_type text not null,
+    is_enabled boolean not null default true,
+    primary key (person_id, company_id, notification_type)
+);
+
 -- Questionnaires: questionnaires of a company, shown to the people of the stores they are assigned to; mobile answers
 create table questionnaire (
     questionnaire_id serial primary key,
@@ -125,38 +161,4 @@ create table questionnaire_answer_detail (
     question_id int not null references questionnaire_question,
     option_id int references questionnaire_option,
     value text
--- Mobile app: points of interest, languages, notification preferences
-create table poi (
-    poi_id serial primary key,
-    company_id int not null references company,
-    name text not null default '',
-    address text,
-    postcode text,
-    location text,
-    latitude double precision,
-    longitude double precision,
-    phone text
-);
-
-create table mobile_language (
-    mobile_language_id serial primary key,
-    code text not null,
-    title text not null default ''
-);
-
-create table mobile_language_translation (
-    translation_id serial primary key,
-    company_id int not null references company,
-    mobile_language_id int not null references mobile_language,
-    key text not null,
-    value text,
-    modified_date timestamp not null default now()
-);
-
-create table notification_preference (
-    person_id int not null references person,
-    company_id int not null references company,
-    notification_type text not null,
-    is_enabled boolean not null default true,
-    primary key (person_id, company_id, notification_type)
 );
