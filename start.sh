@@ -13,7 +13,7 @@ for i in $(seq 30); do su postgres -c "pg_isready -q" && break; sleep 1; done
 psql_admin() { su postgres -c "psql -qtA -v ON_ERROR_STOP=1 $*"; }
 [ "$(psql_admin "-c \"select 1 from pg_roles where rolname='selmelin'\"")" = 1 ] ||
     psql_admin "-c \"create role selmelin login password 'selmelin'\""
-[ "$1" = "--reset" ] && psql_admin "-c 'drop database if exists $DB_NAME'"
+[ "$1" = "--reset" ] && psql_admin "-c 'drop database if exists $DB_NAME with (force)'"
 if [ "$(psql_admin "-c \"select 1 from pg_database where datname='$DB_NAME'\"")" != 1 ]; then
     psql_admin "-c 'create database $DB_NAME owner selmelin'"
     PGPASSWORD=selmelin psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U selmelin -d "$DB_NAME" -f "$ROOT/db/schema.sql" >/dev/null
