@@ -69,3 +69,100 @@ create table item_cart (
     quantity int not null default 1,
     created_date timestamp not null default now()
 );
+
+-- Marketplace: item categories, items, reviews, orders, wallet balance, gifts and points, Shopify import
+create table item_category (
+    item_category_id serial primary key,
+    company_id int not null references company,
+    parent_id int not null default 0,
+    name text not null,
+    description text,
+    image text
+);
+
+create table item (
+    item_id serial primary key,
+    company_id int not null references company,
+    item_category_id int not null references item_category,
+    name text not null,
+    description text,
+    price numeric not null default 0,
+    reward_points numeric not null default 0,
+    image text
+);
+
+create table item_review (
+    item_review_id serial primary key,
+    company_id int not null references company,
+    item_id int not null references item,
+    person_id int not null references person,
+    comment text,
+    rating int not null,
+    created_date timestamp not null default now(),
+    unique (item_id, person_id)
+);
+
+create table marketplace_order (
+    order_id serial primary key,
+    company_id int not null references company,
+    person_id int not null references person,
+    deliver_option_id int not null default 0,
+    code text not null default upper(substr(md5(random()::text), 1, 12)),
+    paid boolean not null default false,
+    created_date timestamp not null default now()
+);
+
+create table marketplace_order_item (
+    order_id int not null references marketplace_order,
+    item_id int not null references item,
+    quantity int not null,
+    price numeric not null,
+    reward_points numeric not null
+);
+
+create table wallet_balance (
+    company_id int not null references company,
+    person_id int not null references person,
+    balance numeric not null default 0,
+    primary key (company_id, person_id)
+);
+
+create table gift (
+    gift_id serial primary key,
+    company_id int not null references company,
+    name text not null,
+    description text,
+    points numeric not null,
+    image text
+);
+
+create table gift_order (
+    order_id serial primary key,
+    company_id int not null references company,
+    person_id int not null references person,
+    gift_id int not null references gift,
+    quantity int not null,
+    points numeric not null,
+    created_date timestamp not null default now()
+);
+
+create table shopify_product (
+    shopify_product_id bigint primary key,
+    title text,
+    body_html text,
+    vendor text,
+    product_type text,
+    price numeric,
+    updated_date timestamp not null default now()
+);
+
+create table shopify_api_log (
+    shopify_api_log_id serial primary key,
+    api_url text,
+    api_name text,
+    response text,
+    source text,
+    username text,
+    status_code text,
+    created_date timestamp not null default now()
+);

@@ -1,6 +1,3 @@
-using BTA.Util;
-using SynoTo.Data;
-using Microsoft.AspNet.Identity.EntityFramework;
 using Microsoft.AspNet.Identity.Owin;
 using Microsoft.Web.Http;
 using SELMELIN.Data;
@@ -25,8 +22,6 @@ using System.Web.Http.Description;
 using SELMELIN.Data.Management;
 using System.Net.Http.Headers;
 using SELMELIN.Data.Services.MyWallet;
-using SELMELIN.POCOs.MyWallet;
-using IronBarCode;
 using Newtonsoft.Json;
 using SELMELIN.Data.Services.Marketplacenew.GiftsServ;
 
