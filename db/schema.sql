@@ -165,6 +165,8 @@ create table shopify_api_log (
     username text,
     status_code text,
     created_date timestamp not null default now()
+);
+
 -- Mobile app: points of interest, languages, notification preferences
 create table poi (
     poi_id serial primary key,
