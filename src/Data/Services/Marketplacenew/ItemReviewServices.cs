@@ -13,7 +13,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         public ItemReviewDetails GetItemReviewDetails(int item_id, int company_id, int index, int page_size)
         {
             var parameters = new { item_id, company_id, index, page_size };
-            var result = Query<ItemReviewDetails>("select count(*) as count, coalesce(avg(rating), 0) as avg from item_review " +
+            var result = Query<ItemReviewDetails>("select count(*) as count, coalesce(round(avg(rating), 2), 0) as avg from item_review " +
                 "where item_id = @item_id and company_id = @company_id", parameters)[0];
             result.Listdata = Query<ItemReviews_Detail>("select r.item_review_id, r.item_id, r.person_id, r.comment, r.rating, r.created_date, " +
                 "concat_ws(' ', p.first_name, p.last_name) as person_name from item_review r join person p on p.person_id = r.person_id " +
