@@ -132,7 +132,7 @@ namespace SELMELIN.Api.Tests
             var products = JObject.Parse(File.ReadAllText(Path.Combine(Api.Root, "stubs/shop/products.json")))["products"];
             foreach (var p in products)
                 Assert.Equal((string)p["title"], Api.Sql("select title from shopify_product where shopify_product_id = @p0", (long)p["id"]));
-            Assert.Equal("OK", Api.Sql("select status_code from shopify_api_log where username = @p0", u.UserName));
+            Assert.Equal("getShopifyProduct OK", Api.Sql("select api_name || ' ' || status_code from shopify_api_log where username = @p0", u.UserName));
         }
     }
 }

@@ -617,7 +617,7 @@ namespace SELMELIN.Api.Controllers
 
                     Products Proresult = JsonConvert.DeserializeObject<Products>(jsonResult);
                     shopifyMng.AddShopifyProducts(Proresult);
-                    shopifyMng.ShopifyApiLog("/profileapi/getShopifyCustomer", "getShopifyCustomer", jsonResult, "api", person_Id, httpResponse.StatusCode.ToString());
+                    shopifyMng.ShopifyApiLog("/MarketplaceItem/getShopifyProduct", "getShopifyProduct", jsonResult, "api", person_Id, httpResponse.StatusCode.ToString());
                 }
                 return new { result = "Products Added" };
             }
