@@ -69,3 +69,56 @@ create table item_cart (
     quantity int not null default 1,
     created_date timestamp not null default now()
 );
+
+-- Product catalogue and search items (ProductController, SearchItemController)
+create table mag_product_category (
+    id serial primary key,
+    company_id int not null references company,
+    parent_id int not null default 0,
+    name text not null default '',
+    description text,
+    image_url text,
+    status int not null default 1
+);
+
+create table mag_product (
+    id serial primary key,
+    company_id int not null references company,
+    mag_product_category_id int references mag_product_category,
+    name text not null default '',
+    description text,
+    image_url text,
+    price numeric(12,2),
+    favorite_count int not null default 0
+);
+
+create table mag_product_related (
+    mag_product_id int not null references mag_product,
+    related_product_id int not null references mag_product,
+    primary key (mag_product_id, related_product_id)
+);
+
+create table mag_product_person_favorite (
+    mag_product_id int not null references mag_product,
+    person_id int not null references person,
+    company_id int not null references company,
+    created_date timestamp not null default now(),
+    primary key (mag_product_id, person_id)
+);
+
+create table search_category (
+    id serial primary key,
+    company_id int not null references company,
+    parent_id int not null default 0,
+    name text not null default '',
+    description text,
+    image_url text
+);
+
+create table search_item (
+    id serial primary key,
+    search_category_id int not null references search_category,
+    name text not null default '',
+    description text,
+    url text
+);
