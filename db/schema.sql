@@ -154,6 +154,7 @@ create table spif_value (
     period timestamp not null,
     amount numeric not null,
     primary key (company_id, spif_code, employee_code, period)
+);
 
 -- Product catalogue and search items (ProductController, SearchItemController)
 create table mag_product_category (
