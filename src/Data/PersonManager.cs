@@ -89,15 +89,17 @@ namespace SELMELIN.Data
             return Query<Person>("select name as first_name from poi where poi_id = @poi_id", new { poi_id }).FirstOrDefault();
         }
 
+        /// <summary>How many paid marketplace orders the person has.</summary>
         public int Getorderbyuser(int person_id)
         {
-            return Scalar<int>("select count(*) from marketplace_order where person_id = @person_id", new { person_id });
+            return Scalar<int>("select count(*) from marketplace_order where paid and person_id = @person_id", new { person_id });
         }
 
-        /// <summary>The points the person has earned (the positive wallet entries).</summary>
+        /// <summary>The reward points the person has earned with paid orders.</summary>
         public int Gettotalrewardbyuser(int person_id)
         {
-            return Scalar<int>("select coalesce(sum(points), 0) from wallet_entry where person_id = @person_id and points > 0", new { person_id });
+            return Scalar<int>("select coalesce(sum(l.reward_points * l.quantity), 0) from marketplace_order o join marketplace_order_item l on l.order_id = o.order_id " +
+                "where o.paid and o.person_id = @person_id", new { person_id });
         }
 
         /// <summary>The person's team (store) and role there in the company: the store numbered storeidkey if the person is in it, else the first one.</summary>

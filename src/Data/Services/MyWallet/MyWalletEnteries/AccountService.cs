@@ -1,9 +1,8 @@
-using System.Linq;
+using SELMELIN.Data.Services.Marketplacenew.GiftsServ;
 using SELMELIN.POCOs.MyWallet.MyWalletEnteries;
 
 namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
 {
-    /// <summary>A person's wallet: its entries (points earned are positive, points spent negative) and their sum.</summary>
     public class AccountService : ServiceBase
     {
         public AccountService(string connString, string provider, string filesConnString, string filesProvider)
@@ -11,11 +10,22 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
         {
         }
 
+        /// <summary>The person's wallet balance (0 when none), points, and paid orders and gift orders, newest first.</summary>
         public WalletAccountDetail GetWalletAccountDetails(int person_id, int company_id)
         {
-            var entries = Query<WalletEntry>("select wallet_entry_id, points, description, entry_date from wallet_entry " +
-                "where person_id = @person_id and company_id = @company_id order by entry_date desc, wallet_entry_id desc", new { person_id, company_id });
-            return new WalletAccountDetail { person_id = person_id, company_id = company_id, balance = entries.Sum(e => e.points), entries = entries };
+            var parameters = new { person_id, company_id };
+            return new WalletAccountDetail
+            {
+                person_id = person_id,
+                company_id = company_id,
+                balance = Scalar<decimal>("select coalesce((select balance from wallet_balance where company_id = @company_id and person_id = @person_id), 0)", parameters),
+                points = Scalar<decimal>("select " + GiftsServices.PointsSql, parameters),
+                entries = Query<WalletEntry>("select 'order' as type, o.order_id, 'Order ' || o.code as description, -sum(l.price * l.quantity) as amount, " +
+                    "sum(l.reward_points * l.quantity) as points, o.created_date as entry_date from marketplace_order o join marketplace_order_item l on l.order_id = o.order_id " +
+                    "where o.paid and o.company_id = @company_id and o.person_id = @person_id group by o.order_id " +
+                    "union all select 'gift', g.order_id, gi.name, 0, -g.points, g.created_date from gift_order g join gift gi on gi.gift_id = g.gift_id " +
+                    "where g.company_id = @company_id and g.person_id = @person_id order by entry_date desc, order_id desc", parameters)
+            };
         }
     }
 }
