@@ -69,3 +69,132 @@ create table item_cart (
     quantity int not null default 1,
     created_date timestamp not null default now()
 );
+
+-- My tasks (MyTasksController): tasks, their assignees, files, feedback, comments, task lists, permissions
+create table department (
+    department_id serial primary key,
+    company_id int not null references company,
+    description text not null default ''
+);
+
+create table task_category (
+    category_id serial primary key,
+    company_id int not null references company,
+    description text not null default ''
+);
+
+create table task (
+    task_id serial primary key,
+    company_id int not null references company,
+    store_id int not null,
+    parent_task_id int references task on delete cascade,
+    title text not null default '',
+    description text,
+    status int not null default 35,
+    priority int not null default 20,
+    assignment_type int not null default 10,
+    completion_type int not null default 60,
+    required_file_type text,
+    task_action_header_id int not null default 0,
+    task_action_name text,
+    task_action_description text,
+    department int references department,
+    category_id int references task_category,
+    questionnaire_id int,
+    quick_response text,
+    estimated_time int,
+    start_date timestamp,
+    due_date timestamp,
+    create_user int not null references person,
+    assigned_to int references person,
+    dropbox_taken boolean not null default false,
+    comments text,
+    done_date timestamp
+);
+
+create table task_assignee (
+    task_id int not null references task on delete cascade,
+    person_id int not null references person,
+    primary key (task_id, person_id)
+);
+
+create table files (
+    file_id serial primary key,
+    file_name text not null default '',
+    file_data bytea not null
+);
+
+create table task_file (
+    task_id int not null references task on delete cascade,
+    task_action_header_id int not null default 0,
+    record_id int not null,
+    file_name text not null default '',
+    file_extension text
+);
+
+create table task_feedback (
+    feedback_id serial primary key,
+    task_id int not null references task on delete cascade,
+    person_id int not null references person,
+    file_name text not null default '',
+    file_data bytea not null
+);
+
+create table task_comment (
+    comment_id serial primary key,
+    task_id int not null references task on delete cascade,
+    person_id int not null references person,
+    store_id int not null,
+    username text not null default '',
+    comment text not null default '',
+    create_date timestamp not null default now()
+);
+
+create table work_shift (
+    store_id int not null references store,
+    person_id int not null references person,
+    work_date date not null,
+    primary key (store_id, person_id, work_date)
+);
+
+create table role_permission (
+    role_id int not null references role,
+    module int not null,
+    permission int not null,
+    primary key (role_id, module, permission)
+);
+
+create table task_list_library (
+    library_id serial primary key,
+    company_id int not null references company,
+    name text not null default '',
+    description text
+);
+
+create table task_template (
+    task_template_id serial primary key,
+    library_id int not null references task_list_library,
+    company_id int not null references company,
+    title text not null default '',
+    description text,
+    priority int not null default 20,
+    estimated_time int
+);
+
+create table company_tasklist (
+    company_tasklist_id serial primary key,
+    company_id int not null references company,
+    task_template_id int references task_template,
+    title text not null default '',
+    description text,
+    comments text,
+    quality_value text,
+    quality text,
+    start_time text,
+    end_time text,
+    start_date timestamp,
+    deadline timestamp,
+    true_false boolean not null default false,
+    status int not null default 35,
+    create_user int not null references person
+);

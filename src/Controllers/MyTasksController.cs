@@ -1,13 +1,8 @@
-using SynoTo.Data;
-using SynoTo.Models;
 using Microsoft.AspNet.Identity.Owin;
 using Microsoft.Web.Http;
 using SELMELIN.Data;
-using SELMELIN.Data.Data_POCOS.Project;
 using SELMELIN.Data.Entity;
-using SELMELIN.Data.PersonProfile_POCOS;
 using SELMELIN.Data.Services;
-using SELMELIN.Data.Services.Employee;
 using SELMELIN.Data.Services.MyTaskList;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Enums;
