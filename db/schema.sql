@@ -70,6 +70,91 @@ create table item_cart (
     created_date timestamp not null default now()
 );
 
+-- Mobile app: points of interest, languages, notification preferences
+create table poi (
+    poi_id serial primary key,
+    company_id int not null references company,
+    name text not null default '',
+    address text,
+    postcode text,
+    location text,
+    latitude double precision,
+    longitude double precision,
+    phone text
+);
+
+create table mobile_language (
+    mobile_language_id serial primary key,
+    code text not null,
+    title text not null default ''
+);
+
+create table mobile_language_translation (
+    translation_id serial primary key,
+    company_id int not null references company,
+    mobile_language_id int not null references mobile_language,
+    key text not null,
+    value text,
+    modified_date timestamp not null default now()
+);
+
+create table notification_preference (
+    person_id int not null references person,
+    company_id int not null references company,
+    notification_type text not null,
+    is_enabled boolean not null default true,
+    primary key (person_id, company_id, notification_type)
+);
+
+-- Scorecard and SPIF imports
+create table scorecard_import_token (
+    token uuid primary key default gen_random_uuid(),
+    company_id int not null,
+    created timestamp not null default now()
+);
+
+create table scorecard_import_stage (
+    token uuid not null references scorecard_import_token,
+    company_id int not null,
+    kpi_code text not null,
+    store_code text not null,
+    period timestamp not null,
+    value numeric not null,
+    primary key (token, kpi_code, store_code, period)
+);
+
+create table scorecard_value (
+    company_id int not null,
+    kpi_code text not null,
+    store_code text not null,
+    period timestamp not null,
+    value numeric not null,
+    primary key (company_id, kpi_code, store_code, period)
+);
+
+create table spif_import_token (
+    token uuid primary key default gen_random_uuid(),
+    created timestamp not null default now()
+);
+
+create table spif_import_stage (
+    token uuid not null references spif_import_token,
+    company_id int not null,
+    spif_code text not null,
+    employee_code text not null,
+    period timestamp not null,
+    amount numeric not null,
+    primary key (token, spif_code, employee_code, period)
+);
+
+create table spif_value (
+    company_id int not null,
+    spif_code text not null,
+    employee_code text not null,
+    period timestamp not null,
+    amount numeric not null,
+    primary key (company_id, spif_code, employee_code, period)
+
 -- My tasks (MyTasksController): tasks, their assignees, files, feedback, comments, task lists, permissions
 create table department (
     department_id serial primary key,
