@@ -154,6 +154,7 @@ create table spif_value (
     period timestamp not null,
     amount numeric not null,
     primary key (company_id, spif_code, employee_code, period)
+);
 
 -- My tasks (MyTasksController): tasks, their assignees, files, feedback, comments, task lists, permissions
 create table department (
