@@ -664,7 +664,7 @@ namespace SELMELIN.Api.Controllers
             catch (Exception ex)
             {
                 ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Store:MyTasksApiController:GetFeedback", "Feedback ID: " + feedback_id);
-                return new HttpResponseException(Request.CreateResponse(HttpStatusCode.NotFound));
+                throw new HttpResponseException(Request.CreateResponse(HttpStatusCode.NotFound));
             }
         } 
          
@@ -874,8 +874,8 @@ namespace SELMELIN.Api.Controllers
                 task.assigned_to_me = datadto.assigned_to_me;
                 task.State = datadto.State;
 
-                List<POCOs.Campaign.PersonImageThumb> taskpassed = new List<POCOs.Campaign.PersonImageThumb>();
-                POCOs.Tasks.TeamTaskGroupedDTO taskGrouped = new POCOs.Tasks.TeamTaskGroupedDTO();
+                List<POCOs.Campaign.PersonImageThumb> taskpassed = null;
+                POCOs.Tasks.TeamTaskGroupedDTO taskGrouped = null;
                 if (task.assignment_type == 10)
                 {
                     taskpassed = tasksService.ReassignTaskWithNewUserByApi(task, info);

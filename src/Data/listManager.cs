@@ -39,7 +39,7 @@ namespace SELMELIN.Data
                 new { store_id, company_id, person_id, role_ids = roles.Select(r => r.id).ToArray() });
             var result = new GenericOptgroupOption();
             foreach (var role in roles.Where(r => people.Any(p => p.role_id == r.id)))
-                result.groups.Add(new GenericOptgroupOption { label = role.text, options = people.Where(p => p.role_id == role.id).ToList<Generic_DropdownList>() });
+                result.groups.Add(new GenericOptgroupOption { label = role.text, options = people.Where(p => p.role_id == role.id).Select(p => new Generic_DropdownList { id = p.id, text = p.text }).ToList() });
             return result;
         }
 

@@ -222,7 +222,7 @@ namespace SELMELIN.Data.Services
         {
             var task = Query<Task>(TaskSelect + "where t.task_id = @task_id", new { task_id, person_id = 0 }).FirstOrDefault();
             if (task != null && with_comments)
-                task.Comments = Query<TaskComment>("select * from task_comment where task_id = @task_id order by comment_id", new { task_id });
+                task.task_comments = Query<TaskComment>("select * from task_comment where task_id = @task_id order by comment_id", new { task_id });
             return task;
         }
 

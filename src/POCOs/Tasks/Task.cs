@@ -34,7 +34,7 @@ namespace SELMELIN.POCOs.Tasks
         public string comments { get; set; }
         public string full_name_of_assignee { get; set; }
         public List<TaskFeedback> FeedBacks { get; set; } = new List<TaskFeedback>();
-        public List<TaskComment> Comments { get; set; }
+        public List<TaskComment> task_comments { get; set; }
         public List<TaskActionSupportMaterialView> Materials { get; set; }
         public List<int> chosen_assignees { get; set; }
         public bool all_users { get; set; }
