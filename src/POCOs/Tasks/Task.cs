@@ -71,13 +71,9 @@ namespace SELMELIN.POCOs.Tasks
     }
 
     /// <summary>A file sent with a new task; record_id is its id in files once stored.</summary>
-    public class TaskPendingMaterial
+    public class TaskPendingMaterial : TaskActionSupportMaterialView
     {
-        public string State { get; set; }
-        public string file_name { get; set; }
-        public string file_extension { get; set; }
         public byte[] file_data { get; set; }
-        public int record_id { get; set; }
     }
 
     /// <summary>Team tasks of one group (the assignee's role), or a task handed to eligible assignees.</summary>

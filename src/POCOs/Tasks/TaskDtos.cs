@@ -103,10 +103,8 @@ namespace SELMELIN.POCOs.Tasks
         public int filter_assign_by_me { get; set; }
     }
 
-    public class TaskcannotbedoneDTO
+    public class TaskcannotbedoneDTO : TaskcanbedoneDTO
     {
-        public int Storeid { get; set; }
-        public int task_id { get; set; }
         public string comments { get; set; }
     }
 
