@@ -70,6 +70,103 @@ create table item_cart (
     created_date timestamp not null default now()
 );
 
+-- Marketplace: item categories, items, reviews, orders, wallet balance, gifts and points, Shopify import
+create table item_category (
+    item_category_id serial primary key,
+    company_id int not null references company,
+    parent_id int not null default 0,
+    name text not null,
+    description text,
+    image text
+);
+
+create table item (
+    item_id serial primary key,
+    company_id int not null references company,
+    item_category_id int not null references item_category,
+    name text not null,
+    description text,
+    price numeric not null default 0,
+    reward_points numeric not null default 0,
+    image text
+);
+
+create table item_review (
+    item_review_id serial primary key,
+    company_id int not null references company,
+    item_id int not null references item,
+    person_id int not null references person,
+    comment text,
+    rating int not null,
+    created_date timestamp not null default now(),
+    unique (item_id, person_id)
+);
+
+create table marketplace_order (
+    order_id serial primary key,
+    company_id int not null references company,
+    person_id int not null references person,
+    deliver_option_id int not null default 0,
+    code text not null default upper(substr(md5(random()::text), 1, 12)),
+    paid boolean not null default false,
+    created_date timestamp not null default now()
+);
+
+create table marketplace_order_item (
+    order_id int not null references marketplace_order,
+    item_id int not null references item,
+    quantity int not null,
+    price numeric not null,
+    reward_points numeric not null
+);
+
+create table wallet_balance (
+    company_id int not null references company,
+    person_id int not null references person,
+    balance numeric not null default 0,
+    primary key (company_id, person_id)
+);
+
+create table gift (
+    gift_id serial primary key,
+    company_id int not null references company,
+    name text not null,
+    description text,
+    points numeric not null,
+    image text
+);
+
+create table gift_order (
+    order_id serial primary key,
+    company_id int not null references company,
+    person_id int not null references person,
+    gift_id int not null references gift,
+    quantity int not null,
+    points numeric not null,
+    created_date timestamp not null default now()
+);
+
+create table shopify_product (
+    shopify_product_id bigint primary key,
+    title text,
+    body_html text,
+    vendor text,
+    product_type text,
+    price numeric,
+    updated_date timestamp not null default now()
+);
+
+create table shopify_api_log (
+    shopify_api_log_id serial primary key,
+    api_url text,
+    api_name text,
+    response text,
+    source text,
+    username text,
+    status_code text,
+    created_date timestamp not null default now()
+);
+
 -- Mobile app: points of interest, languages, notification preferences
 create table poi (
     poi_id serial primary key,
@@ -154,6 +251,166 @@ create table spif_value (
     period timestamp not null,
     amount numeric not null,
     primary key (company_id, spif_code, employee_code, period)
+);
+
+-- Questionnaires: questionnaires of a company, shown to the people of the stores they are assigned to; mobile answers
+create table questionnaire (
+    questionnaire_id serial primary key,
+    company_id int not null references company,
+    name text not null default '',
+    description text,
+    active boolean not null default true
+);
+
+create table questionnaire_store (
+    questionnaire_id int not null references questionnaire,
+    store_id int not null references store,
+    primary key (questionnaire_id, store_id)
+);
+
+create table questionnaire_section (
+    section_id serial primary key,
+    questionnaire_id int not null references questionnaire,
+    title text not null default '',
+    sort_order int not null default 0
+);
+
+create table questionnaire_question (
+    question_id serial primary key,
+    section_id int not null references questionnaire_section,
+    text text not null default '',
+    question_type text not null default 'choice',
+    required boolean not null default false,
+    sort_order int not null default 0
+);
+
+create table questionnaire_option (
+    option_id serial primary key,
+    question_id int not null references questionnaire_question,
+    text text not null default '',
+    score numeric not null default 0,
+    sort_order int not null default 0
+);
+
+create table questionnaire_answer (
+    questionnaire_answer_id serial primary key,
+    mobile_answer_id uuid not null unique,
+    questionnaire_id int not null references questionnaire,
+    company_id int not null references company,
+    person_id int not null references person,
+    store_id int references store,
+    score numeric not null default 0,
+    created_date timestamp not null default now()
+);
+
+create table questionnaire_answer_detail (
+    questionnaire_answer_id int not null references questionnaire_answer,
+    question_id int not null references questionnaire_question,
+    option_id int references questionnaire_option,
+    value text
+);
+
+-- App configuration, home page and events
+create table app_configuration_settings (
+    settings_id serial primary key,
+    company_id int not null references company,
+    is_default boolean not null default true,
+    ios_minimum_version_required text,
+    app_display_name text,
+    icon text,
+    logo text,
+    support_email text,
+    min_favorite_pharmacy int not null default 0
+);
+
+create table home_page_item (
+    item_id serial primary key,
+    company_id int not null references company,
+    title text not null default '',
+    description text,
+    link_url text,
+    sort_order int not null default 0,
+    image bytea
+);
+
+create table event_category (
+    category_id serial primary key,
+    company_id int not null references company,
+    parent_id int references event_category,
+    name text not null default '',
+    sort_order int not null default 0
+);
+
+create table mag_event (
+    event_id serial primary key,
+    company_id int not null references company,
+    category_id int not null references event_category,
+    title text not null default '',
+    description text,
+    location text,
+    start_date timestamptz not null,
+    end_date timestamptz,
+    status int not null default 1
+);
+
+create table mag_event_participant (
+    event_id int not null references mag_event,
+    person_id int not null references person,
+    participate boolean not null,
+    primary key (event_id, person_id)
+);
+
+-- Product catalogue and search items (ProductController, SearchItemController)
+create table mag_product_category (
+    id serial primary key,
+    company_id int not null references company,
+    parent_id int not null default 0,
+    name text not null default '',
+    description text,
+    image_url text,
+    status int not null default 1
+);
+
+create table mag_product (
+    id serial primary key,
+    company_id int not null references company,
+    mag_product_category_id int references mag_product_category,
+    name text not null default '',
+    description text,
+    image_url text,
+    price numeric(12,2),
+    favorite_count int not null default 0
+);
+
+create table mag_product_related (
+    mag_product_id int not null references mag_product,
+    related_product_id int not null references mag_product,
+    primary key (mag_product_id, related_product_id)
+);
+
+create table mag_product_person_favorite (
+    mag_product_id int not null references mag_product,
+    person_id int not null references person,
+    company_id int not null references company,
+    created_date timestamp not null default now(),
+    primary key (mag_product_id, person_id)
+);
+
+create table search_category (
+    id serial primary key,
+    company_id int not null references company,
+    parent_id int not null default 0,
+    name text not null default '',
+    description text,
+    image_url text
+);
+
+create table search_item (
+    id serial primary key,
+    search_category_id int not null references search_category,
+    name text not null default '',
+    description text,
+    url text
 );
 
 -- My tasks (MyTasksController): tasks, their assignees, files, feedback, comments, task lists, permissions
