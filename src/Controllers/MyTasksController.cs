@@ -1,13 +1,8 @@
-using SynoTo.Data;
-using SynoTo.Models;
 using Microsoft.AspNet.Identity.Owin;
 using Microsoft.Web.Http;
 using SELMELIN.Data;
-using SELMELIN.Data.Data_POCOS.Project;
 using SELMELIN.Data.Entity;
-using SELMELIN.Data.PersonProfile_POCOS;
 using SELMELIN.Data.Services;
-using SELMELIN.Data.Services.Employee;
 using SELMELIN.Data.Services.MyTaskList;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Enums;
@@ -669,7 +664,7 @@ namespace SELMELIN.Api.Controllers
             catch (Exception ex)
             {
                 ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Store:MyTasksApiController:GetFeedback", "Feedback ID: " + feedback_id);
-                return new HttpResponseException(Request.CreateResponse(HttpStatusCode.NotFound));
+                throw new HttpResponseException(Request.CreateResponse(HttpStatusCode.NotFound));
             }
         } 
          
@@ -879,8 +874,8 @@ namespace SELMELIN.Api.Controllers
                 task.assigned_to_me = datadto.assigned_to_me;
                 task.State = datadto.State;
 
-                List<POCOs.Campaign.PersonImageThumb> taskpassed = new List<POCOs.Campaign.PersonImageThumb>();
-                POCOs.Tasks.TeamTaskGroupedDTO taskGrouped = new POCOs.Tasks.TeamTaskGroupedDTO();
+                List<POCOs.Campaign.PersonImageThumb> taskpassed = null;
+                POCOs.Tasks.TeamTaskGroupedDTO taskGrouped = null;
                 if (task.assignment_type == 10)
                 {
                     taskpassed = tasksService.ReassignTaskWithNewUserByApi(task, info);
