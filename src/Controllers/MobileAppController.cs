@@ -11,6 +11,7 @@ using System.Threading;
 using SELMELIN.API.Results;
 using SELMELIN.Data.Entity;
 using SELMELIN.POCOs;
+using SELMELIN.POCOs.Magazine;
 using Microsoft.AspNet.Identity;
 using Microsoft.Web.Http;
 using QRCoder;
@@ -23,6 +24,7 @@ using static System.String;
 using SELMELIN.POCOs.MobileApp;
 using SELMELIN.Data.Services.MobileApp;
 using SELMELIN.Data.Services.MobileApp.Language;
+using SELMELIN.POCOs.Enums;
 
 namespace SELMELIN.Api.Controllers
 {

@@ -4,6 +4,7 @@ using SELMELIN.Data;
 using SELMELIN.Data.Entity;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
+using SELMELIN.POCOs.Enums;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity.Migrations;

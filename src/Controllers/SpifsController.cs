@@ -14,6 +14,7 @@ using System.Web.Http.Description;
 using System.Data.SqlClient;
 using System.Data.OleDb;
 using Newtonsoft.Json;
+using SELMELIN.POCOs.Enums;
 using System.Net.Http.Headers;
 using SELMELIN.Data.Services;
 using SELMELIN.POCOs.SpifNew;
