@@ -29,7 +29,10 @@ namespace SELMELIN.Api.Tests
         {
             var doc = Api.Get("/swagger/docs/v1").Json();
             Assert.Equal("2.0", (string)doc["swagger"]);
-            Assert.DoesNotContain(((Newtonsoft.Json.Linq.JObject)doc["paths"]).Properties(), p => p.Name.ToLower().Contains("pingtest"));
+            var paths = ((Newtonsoft.Json.Linq.JObject)doc["paths"]).Properties().Select(p => p.Name.ToLower()).ToList();
+            Assert.DoesNotContain(paths, p => p.Contains("pingtest") || p.Contains("mobileapp"));
+            foreach (var controller in new[] { "mytasks", "profileapi", "scorecards", "spifs" })
+                Assert.Contains(paths, p => p.Contains("/" + controller + "/"));
             Assert.Equal(HttpStatusCode.OK, Api.Get("/swagger/ui/index").StatusCode);
         }
 
