@@ -22,6 +22,7 @@ using System.Web.Http.Description;
 using SELMELIN.Data.Management;
 using System.Net.Http.Headers;
 using SELMELIN.Data.Services.MyWallet;
+using SELMELIN.POCOs.MyWallet;
 using Newtonsoft.Json;
 using SELMELIN.Data.Services.Marketplacenew.GiftsServ;
 

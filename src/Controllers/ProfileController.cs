@@ -20,6 +20,7 @@ using SELMELIN.Data.Services.Push;
 using SELMELIN.POCOs.Profile;
 using SELMELIN.POCOs.PoiMember;
 using System.Net.Http;
+using SELMELIN.POCOs.Magazine;
 using SELMELIN.POCOs.PersonCompanyRole;
 using SELMELIN.Data.Management;
 using SELMELIN.Data.Messaging;
