@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Configuration;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.Services;
 using SELMELIN.POCOs;
@@ -29,8 +28,7 @@ namespace SELMELIN.Data
         /// <summary>The stores (teams) of a person in a company.</summary>
         public static List<CompanyStore> GetStoresByPersonID(int company_id, int person_id)
         {
-            return DataManager.Query<CompanyStore>(ConfigurationManager.ConnectionStrings["PgSqlServices"].ToString(), "Npgsql",
-                "select s.store_id, s.company_id, s.name, s.description, sp.role_id from store s join store_person sp on sp.store_id = s.store_id " +
+            return DataManager.Query<CompanyStore>("select s.store_id, s.company_id, s.name, s.description, sp.role_id from store s join store_person sp on sp.store_id = s.store_id " +
                 "where s.company_id = @company_id and sp.person_id = @person_id order by s.store_id",
                 new { company_id, person_id });
         }

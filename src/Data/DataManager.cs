@@ -14,8 +14,13 @@ namespace SELMELIN.Data
     {
         public static T SelectSingle<T>(string where) where T : new()
         {
-            return Query<T>(ConfigurationManager.ConnectionStrings["PgSqlServices"].ToString(), "Npgsql",
-                "select * from " + TableName(typeof(T)) + " where " + where + " limit 1").FirstOrDefault();
+            return Query<T>("select * from " + TableName(typeof(T)) + " where " + where + " limit 1").FirstOrDefault();
+        }
+
+        /// <summary>Runs a query on PgSqlServices through Npgsql, for the static helpers that have no service.</summary>
+        public static List<T> Query<T>(string sql, object parameters = null) where T : new()
+        {
+            return Query<T>(ConfigurationManager.ConnectionStrings["PgSqlServices"].ToString(), "Npgsql", sql, parameters);
         }
 
         public static List<T> Query<T>(string connString, string provider, string sql, object parameters = null) where T : new()

@@ -1,4 +1,3 @@
-using System.Configuration;
 using System.Linq;
 using SELMELIN.Data.EntityModels;
 
@@ -9,8 +8,7 @@ namespace SELMELIN.Data.Repository.Profile
         /// <summary>The picture and thumbnail of the person with that username, or null.</summary>
         public static PersonImage PersonImage(string userName)
         {
-            return DataManager.Query<PersonImage>(ConfigurationManager.ConnectionStrings["PgSqlServices"].ToString(), "Npgsql",
-                "select i.* from person_image i join person p on p.person_id = i.person_id where lower(p.username) = lower(@userName)",
+            return DataManager.Query<PersonImage>("select i.* from person_image i join person p on p.person_id = i.person_id where lower(p.username) = lower(@userName)",
                 new { userName }).FirstOrDefault();
         }
     }
