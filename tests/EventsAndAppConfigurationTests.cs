@@ -91,6 +91,7 @@ namespace SELMELIN.Api.Tests
 
             Assert.Equal("false", Api.Post("/api/v1/events/participation", new { event_id = foreign, participate = true }, u.Token).Text());
             Assert.Equal("null", Api.Get("/api/v1/events/detail?event_id=" + foreign, u.Token).Text());
+            Assert.Equal("null", Api.Get("/api/v1/events/detail?event_id=0", u.Token).Text());
         }
     }
 }

@@ -85,6 +85,7 @@ namespace SELMELIN.Api.Tests
             Assert.True((bool)refused["order_status"]);
             Assert.Single(Api.Get(B + "getallItemCart", u.Token).Json());
             Api.Sql("update wallet_balance set balance = 25 where person_id = @p0", u.PersonId);
+            Assert.False((bool)Api.Post(B + "itemcheckout", new { deliver_option_id = 1, itemList = new[] { new { item_id = item, quantity = 0 } } }, u.Token).Json()["order_status"]);
             Assert.True((bool)Checkout(u, item, 1)["status"]);
             Assert.Empty(Api.Get(B + "getallItemCart", u.Token).Json());
             Assert.Equal(5m, Convert.ToDecimal(Api.Sql("select balance from wallet_balance where person_id = @p0", u.PersonId)));

@@ -34,12 +34,13 @@ namespace SELMELIN.Data.Services.Marketplacenew
             return itemList.Select(x => x.quantity).ToArray();
         }
 
-        /// <summary>Writes an unpaid order of the company's items in itemList at their prices and points; its id, 0 when itemList is empty.</summary>
+        /// <summary>Writes an unpaid order of the company's items in itemList at their prices and points; its id, 0 when no line of itemList can be ordered.</summary>
         public int UpsertMarketplaceOrderByApi(MarketPlaceOrderDetail orderDetail, int person_id, int company_id)
         {
             if (orderDetail?.itemList == null || orderDetail.itemList.Count == 0)
                 return 0;
-            return Scalar<int>("with o as (insert into marketplace_order (company_id, person_id, deliver_option_id) values (@company_id, @person_id, @deliver_option_id) returning order_id), " +
+            return Scalar<int>("with o as (insert into marketplace_order (company_id, person_id, deliver_option_id) select @company_id, @person_id, @deliver_option_id " +
+                "where exists (select 1 from " + ItemLines + ") returning order_id), " +
                 "lines as (insert into marketplace_order_item (order_id, item_id, quantity, price, reward_points) " +
                 "select o.order_id, i.item_id, l.quantity, i.price, i.reward_points from o, " + ItemLines + ") select order_id from o",
                 new { company_id, person_id, orderDetail.deliver_option_id, item_ids = ItemIds(orderDetail.itemList), quantities = Quantities(orderDetail.itemList) });
