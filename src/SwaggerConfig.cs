@@ -12,7 +12,7 @@ namespace SELMELIN.Api
         {
             var thisAssembly = typeof(SwaggerConfig).Assembly;
 
-            GlobalConfiguration.Configuration
+            config
                 .EnableSwagger(c =>
                 {
                     c.SingleApiVersion("v1", "SELMELIN.Api");

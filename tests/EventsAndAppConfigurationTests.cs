@@ -38,7 +38,7 @@ namespace SELMELIN.Api.Tests
             var u = new User();
             var second = Api.Id("insert into home_page_item(company_id, title, sort_order, image) values (@p0, 'Second', 2, '\\x0102') returning item_id", u.CompanyId);
             Api.Sql("insert into home_page_item(company_id, title, sort_order, image) values (@p0, 'First', 1, '\\x0304')", u.CompanyId);
-            Api.Sql("insert into home_page_item(company_id, title) values (@p0, 'Other')", new User().CompanyId);
+            var other = Api.Id("insert into home_page_item(company_id, title, image) values (@p0, 'Other', '\\x05') returning item_id", new User().CompanyId);
 
             var items = Api.Get("/api/v1/appconfiguration/GetHomepagedetail", u.Token).Json();
             Assert.Equal(new[] { "First", "Second" }, items.Select(i => (string)i["title"]));
@@ -47,6 +47,12 @@ namespace SELMELIN.Api.Tests
             Assert.All(plain, i => Assert.Null((string)i["image"]));
 
             Assert.Equal("AQI=", (string)Api.Get("/api/v1/appconfiguration/gethomeoageitemimage?item_id=" + second, u.Token).Json()["image"]);
+            Assert.Equal("null", Api.Get("/api/v1/appconfiguration/gethomeoageitemimage?item_id=" + other, u.Token).Text());
+
+            Api.Sql("delete from company_person where person_id = @p0", u.PersonId);
+            var failure = Api.Get("/api/v1/appconfiguration/GetHomepagedetail", u.Token);
+            Assert.Equal(System.Net.HttpStatusCode.InternalServerError, failure.StatusCode);
+            Assert.DoesNotContain("Exception", failure.Text());
         }
 
         [Fact]
@@ -67,6 +73,11 @@ namespace SELMELIN.Api.Tests
             Assert.Equal("Talks", (string)only["name"]);
             var launch = Assert.Single(only["events"]);
             Assert.Equal("2026-12-20T12:00:00", launch.Value<System.DateTime>("start_date").ToString("s"));
+
+            Api.Sql("delete from company_person where person_id = @p0", u.PersonId);
+            var failure = Api.Get("/api/v1/events/gettopleveleventcategories?status=1", u.Token);
+            Assert.Equal(System.Net.HttpStatusCode.InternalServerError, failure.StatusCode);
+            Assert.DoesNotContain("Exception", failure.Text());
         }
 
         [Fact]

@@ -6,7 +6,9 @@ namespace SELMELIN.Api.Tests
 {
     public class ImportTests
     {
-        static JToken Put(string path, object body = null) { return Api.Send(HttpMethod.Put, "/api/v1/" + path, null, body ?? "").Json(); }
+        static readonly string Token = new User().Token;
+
+        static JToken Put(string path, object body = null) { return Api.Send(HttpMethod.Put, "/api/v1/" + path, Token, body ?? "").Json(); }
 
         static object Score(object token, string kpi, decimal value) { return new { token, kpi_code = kpi, store_code = "S1", period = "2026-11-01", value }; }
 
@@ -42,6 +44,13 @@ namespace SELMELIN.Api.Tests
             Assert.Equal(1, (int)second["updated"]);
             Assert.Equal(0, (int)second["inserted"]);
             Assert.Equal(3m, Api.Sql("select value from scorecard_value where kpi_code = @p0", k1));
+        }
+
+        [Fact]
+        public void ImportsNeedASignedInCaller()
+        {
+            foreach (var path in new[] { "scorecards/importvalues", "spifs/importvalues" })
+                Assert.Equal(System.Net.HttpStatusCode.Unauthorized, Api.Send(HttpMethod.Put, "/api/v1/" + path, null, new object[0]).StatusCode);
         }
 
         [Fact]

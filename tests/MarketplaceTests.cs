@@ -35,6 +35,7 @@ namespace SELMELIN.Api.Tests
             Assert.Equal(0, (int)detail["type"]);
             Assert.Equal(JTokenType.Null, detail["data"][0]["image"].Type);
             Assert.Equal("aW1n", (string)Api.Get(B + "getcategoryimage?category_id=" + sub, u.Token).Json()["image"]);
+            Assert.Equal("null", Api.Get(B + "getcategoryimage?category_id=" + sub, new User().Token).Text());
             Assert.Equal("aXRlbQ==", (string)Api.Get(B + "getitemimage?item_id=" + item, u.Token).Json()["image"]);
             Assert.Equal("Cream", (string)Api.Get(B + "detail?product_id=" + item, u.Token).Json()["name"]);
         }
@@ -107,6 +108,9 @@ namespace SELMELIN.Api.Tests
             Assert.Equal(2, (int)detail["itemList"].Single()["quantity"]);
             var png = Convert.FromBase64String((string)Api.Get(B + "GetOrderHistoryBarCode?order_id=" + id, u.Token).Json()["image"]);
             Assert.Equal(0x89, png[0]);
+            var colleague = new User(u.CompanyId);
+            Assert.Equal("null", Api.Get(B + "GetOrderHistoryBarCode?order_id=" + id, colleague.Token).Text());
+            Assert.Equal("null", Api.Get(B + "GetOrderHistoryDetail?order_id=" + id, colleague.Token).Text());
         }
 
         [Fact]
@@ -123,6 +127,7 @@ namespace SELMELIN.Api.Tests
             var orders = Api.Get(B + "GetGiftOrder", u.Token).Json();
             Assert.Equal(8m, (decimal)orders.Single()["points"]);
             Assert.Equal("Mug", (string)Api.Get(B + "GetGiftOrderDetail?order_id=" + orders[0]["order_id"], u.Token).Json()["name"]);
+            Assert.Equal("null", Api.Get(B + "GetGiftOrderDetail?order_id=" + orders[0]["order_id"], new User(u.CompanyId).Token).Text());
         }
 
         [Fact]

@@ -21,8 +21,8 @@ namespace SELMELIN.Api.Tests
 
         private int Task(int status = 35, int type = 10, int? to = -1, string due = "2030-01-01", int? parent = null, int priority = 20)
         {
-            return Api.Id("insert into task(company_id, store_id, title, status, assignment_type, create_user, assigned_to, due_date, parent_task_id, priority) " +
-                "values (@p0, @p1, 'T', @p2, @p3, @p4, @p5, @p6::timestamp, @p7, @p8) returning task_id", u.CompanyId, store, status, type, u.PersonId,
+            return Api.Id("insert into task(company_id, store_id, title, status, assignment_type, create_user, assigned_to, due_date, parent_task_id, priority, done_date) " +
+                "values (@p0, @p1, 'T', @p2, @p3, @p4, @p5, @p6::timestamp, @p7, @p8, case when @p2 = 70 then now() end) returning task_id", u.CompanyId, store, status, type, u.PersonId,
                 to == -1 ? u.PersonId : to, due, parent, priority);
         }
 
@@ -56,7 +56,7 @@ namespace SELMELIN.Api.Tests
             Assert.Equal(40, (int)Get("restarttask?task_id=" + id)["status"]);
             Assert.Equal(55, (int)Post("Taskcannotbedone", new { task_id = id, comments = "no stock" })["status"]);
             Assert.Equal("no stock", Col("comments", id));
-            Assert.True((bool)Post("Taskcanbedone", new { task_id = id })["success"]);
+            Assert.Equal(40, (int)Post("Taskcanbedone", new { task_id = id })["status"]);
             Assert.Equal(40, Col("status", id));
             Assert.False((bool)Get("updatetaskstatus?status=11&task_id=" + id, new User())["success"]);
         }
@@ -96,8 +96,10 @@ namespace SELMELIN.Api.Tests
             Assert.Equal(new object[] { 1, u.PersonId, 35 }, new[] { Col("store_id", id), Col("assigned_to", id), Col("status", id) });
             int file = Api.Id("select record_id from task_file where task_id = @p0", id);
             Assert.Equal("hi", Api.Get("/api/v1/MyTasks/GetFile?fileid=" + file).Text());
-            Assert.True((bool)Post("CreateSubTask", new { parent_task_id = id, title = "Sub", chosen_assignees = new int[0] })["success"]);
+            var colleague = new User(u.CompanyId);
+            Assert.True((bool)Post("CreateSubTask", new { parent_task_id = id, title = "Sub", chosen_assignees = new[] { colleague.PersonId } })["success"]);
             Assert.Equal(id, Api.Sql("select parent_task_id from task where title = 'Sub' and create_user = @p0", u.PersonId));
+            Assert.Equal(colleague.PersonId, Api.Sql("select a.person_id from task_assignee a join task t on t.task_id = a.task_id where t.parent_task_id = @p0", id));
             Assert.False((bool)Post("CreateSubTask", new { parent_task_id = -1, title = "Sub", chosen_assignees = new int[0] })["success"]);
         }
 
@@ -111,6 +113,7 @@ namespace SELMELIN.Api.Tests
             Api.Sql("insert into role_permission values (@p0, 1, 20)", role);
             Assert.True(Get("Taskpermission").ToObject<bool>());
             Assert.False(Get("DeleteTask?task_id=" + shared).ToObject<bool>());
+            Assert.False(Get("DeleteTask?task_id=" + id, new User(u.CompanyId)).ToObject<bool>());
             Assert.True(Get("DeleteTask?task_id=" + id).ToObject<bool>());
         }
 
@@ -120,10 +123,12 @@ namespace SELMELIN.Api.Tests
             int id = Task();
             Assert.True((bool)Post("UploadFile", new { task_id = id, Files = new[] { new { file_name = "f.txt", file_data = "Ynl0ZXM=" } } })["success"]);
             int fb = Api.Id("select feedback_id from task_feedback where task_id = @p0", id);
-            var file = Api.Get("/api/v1/MyTasks/GetDownloadFile?feedback_id=" + fb);
+            var file = Api.Get("/api/v1/MyTasks/GetDownloadFile?feedback_id=" + fb, u.Token);
             Assert.Equal(new[] { "bytes", "f.txt" }, new[] { file.Text(), file.Content.Headers.ContentDisposition.FileName });
+            Assert.Equal(HttpStatusCode.Unauthorized, Api.Get("/api/v1/MyTasks/GetDownloadFile?feedback_id=" + fb).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, Api.Get("/api/v1/MyTasks/GetDownloadFile?feedback_id=" + fb, new User().Token).StatusCode);
             Assert.True((bool)Get("Deletefile?task_id=" + id)["success"]);
-            Assert.Equal(HttpStatusCode.NotFound, Api.Get("/api/v1/MyTasks/GetDownloadFile?feedback_id=" + fb).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, Api.Get("/api/v1/MyTasks/GetDownloadFile?feedback_id=" + fb, u.Token).StatusCode);
             int c = (int)Post("AddComment", new { task_id = id, comment = "hello" })["Comment"]["comment_id"];
             Assert.Equal("hello", (string)Get("CommentsList?Task_id=" + id)["task_comments"][0]["comment"]);
             Assert.False((bool)Get("DeleteComment?Comment_id=" + c, new User(u.CompanyId))["success"]);

@@ -108,6 +108,7 @@ namespace SELMELIN.Api.Tests
             Assert.Equal(new[] { "Top" }, Names(Get("searchitem/gettoplevelcategories")));
             Assert.Equal(new[] { "Sub" }, Names(Get("searchitem/getcategorydetail?category_id=" + top)));
             Assert.Equal(new[] { "Item" }, Names(Get("searchitem/getitemsbycategory?category_id=" + sub)));
+            Assert.Empty(Api.Get("/api/v1/searchitem/getitemsbycategory?category_id=" + sub, new User().Token).Json());
         }
     }
 }

@@ -94,7 +94,11 @@ namespace SELMELIN.Api.Tests
             Api.Get(P + "SetDefaultAddress?id=" + home, u.Token);
             Api.Post(P + "UpdateAddress", new { user_address_id = work, name = "Office", city = "Patra" }, u.Token);
             Assert.Equal("Home:True Office:False", string.Join(" ", list().Select(a => a["name"] + ":" + a["is_default"])));
-            Assert.Equal("false", Api.Get(P + "SetDefaultAddress?id=" + home, new User().Token).Text());
+            var stranger = new User();
+            Assert.Equal("false", Api.Get(P + "SetDefaultAddress?id=" + home, stranger.Token).Text());
+            Api.Post(P + "UpdateAddress", new { user_address_id = work, name = "Taken", city = "Patra" }, stranger.Token);
+            Api.Get(P + "DeleteUserAddress?id=" + work, stranger.Token);
+            Assert.Equal("Home Office", string.Join(" ", list().Select(a => a["name"])));
             Api.Get(P + "DeleteUserAddress?id=" + work, u.Token);
             Assert.Single(list());
         }
@@ -126,6 +130,10 @@ namespace SELMELIN.Api.Tests
             Assert.Equal("true", Api.Get("/api/v1/MyWallet/getUpdateMobileappBackgroundNotificationQueue?id=" + bg(), u.Token).Text());
             Assert.Equal("true", Api.Get(P + "UpdatePushReadStatus?push_id=" + push()).Text());
             Assert.Equal(0L, Api.Sql("select (select count(*) from " + Bg + " where person_id = @p0 and status = 0) + (select count(*) from push_queue where person_id = @p0 and status = 0)", u.PersonId));
+            var colleague = new User(u.CompanyId);
+            Assert.Equal("false", Api.Get(n + "BackgroundNotification&id=" + bg(), colleague.Token).Text());
+            Assert.Equal("false", Api.Get(n + "PushNotification&id=" + push(), colleague.Token).Text());
+            Assert.Equal("false", Api.Get("/api/v1/MyWallet/getUpdateMobileappBackgroundNotificationQueue?id=" + bg(), colleague.Token).Text());
         }
 
         private static void PaidOrder(User u)

@@ -78,7 +78,8 @@ namespace SELMELIN.Api.Tests
 
             var zipName = Api.Unique("batch");
             Assert.Equal(HttpStatusCode.OK, Api.Post(Path0 + "uploadzipattachments?fileName=" + zipName, "zipbytes", u.Token).StatusCode);
-            Assert.Equal("zipbytes", File.ReadAllText(Path.Combine(cache, zipName + ".zip")));
+            Assert.Equal(HttpStatusCode.OK, Api.Post(Path0 + "uploadzipattachments?fileName=" + zipName, "theirs", new User().Token).StatusCode);
+            Assert.Equal("zipbytes", File.ReadAllText(Path.Combine(cache, u.PersonId.ToString(), zipName + ".zip")));
 
             Assert.Equal(HttpStatusCode.BadRequest, Api.Post(Path0 + "uploadzipattachments?fileName=" + Api.Unique("e"), "", u.Token).StatusCode);
             Assert.Equal(HttpStatusCode.BadRequest, Api.Post(Path0 + "uploadattachmentanswer?answerId=7&fileName=e.jpg", "", u.Token).StatusCode);

@@ -58,12 +58,11 @@ namespace SELMELIN.Api.Controllers
                     string line = frame.GetFileLineNumber().ToString() + Separator;
                     lineNumber += line;
                 }
+                ErrorHandler.ErrorLog(ex.ToString(), "SELMELIN.API:AppConfigurationController:GetConfiguration", lineNumber);
                 var resp = new HttpResponseMessage(HttpStatusCode.InternalServerError)
                 {
                     StatusCode = HttpStatusCode.InternalServerError,
-                    Content = new StringContent("ERROR: " + ex.ToString() + "\r\n " +
-                    lineNumber + " " +
-                    (ex.InnerException != null ? ex.InnerException.ToString() : "")),
+                    Content = new StringContent("ERROR: An error has occured while processing your request"),
                     ReasonPhrase = "An error has occured while processing your request"
                 };
                 throw new HttpResponseException(resp);
@@ -95,12 +94,11 @@ namespace SELMELIN.Api.Controllers
                     string line = frame.GetFileLineNumber().ToString() + Separator;
                     lineNumber += line;
                 }
+                ErrorHandler.ErrorLog(ex.ToString(), "SELMELIN.API:AppConfigurationController:GetHomePage", lineNumber);
                 var resp = new HttpResponseMessage(HttpStatusCode.InternalServerError)
                 {
                     StatusCode = HttpStatusCode.InternalServerError,
-                    Content = new StringContent("ERROR: " + ex.ToString() + "\r\n " +
-                    lineNumber + " " +
-                    (ex.InnerException != null ? ex.InnerException.ToString() : "")),
+                    Content = new StringContent("ERROR: An error has occured while processing your request"),
                     ReasonPhrase = "An error has occured while processing your request"
                 };
                 throw new HttpResponseException(resp);
@@ -117,7 +115,7 @@ namespace SELMELIN.Api.Controllers
                 var _userPrincipal = Thread.CurrentPrincipal;
                 JWTAuthenticationIdentity _identity = _userPrincipal.Identity as JWTAuthenticationIdentity;
                 var c_list = cmpMng.GetPersonCompanies(_identity.UserId);
-                var response = homepage.GetHomepageItemImageById(item_id);
+                var response = homepage.GetHomepageItemImageById(item_id, c_list[0].company_id);
                 return response;
             }
             catch (Exception ex)
@@ -132,12 +130,11 @@ namespace SELMELIN.Api.Controllers
                     string line = frame.GetFileLineNumber().ToString() + Separator;
                     lineNumber += line;
                 }
+                ErrorHandler.ErrorLog(ex.ToString(), "SELMELIN.API:AppConfigurationController:GetHomePageItemImage", lineNumber);
                 var resp = new HttpResponseMessage(HttpStatusCode.InternalServerError)
                 {
                     StatusCode = HttpStatusCode.InternalServerError,
-                    Content = new StringContent("ERROR: " + ex.ToString() + "\r\n " +
-                    lineNumber + " " +
-                    (ex.InnerException != null ? ex.InnerException.ToString() : "")),
+                    Content = new StringContent("ERROR: An error has occured while processing your request"),
                     ReasonPhrase = "An error has occured while processing your request"
                 };
                 throw new HttpResponseException(resp);

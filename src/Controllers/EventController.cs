@@ -59,12 +59,11 @@ namespace SELMELIN.Api.Controllers
                     string line = frame.GetFileLineNumber().ToString() + Separator;
                     lineNumber += line;
                 }
+                ErrorHandler.ErrorLog(ex.ToString(), "SELMELIN.API:EventController:GetTopLevelEventCategories", lineNumber);
                 var resp = new HttpResponseMessage(HttpStatusCode.InternalServerError)
                 {
                     StatusCode = HttpStatusCode.InternalServerError,
-                    Content = new StringContent("ERROR: " + ex.ToString() + "\r\n " +
-                    lineNumber + " " +
-                    (ex.InnerException != null ? ex.InnerException.ToString() : "")),
+                    Content = new StringContent("ERROR: An error has occured while processing your request"),
                     ReasonPhrase = "An error has occured while processing your request"
                 };
                 throw new HttpResponseException(resp);
@@ -97,12 +96,11 @@ namespace SELMELIN.Api.Controllers
                     string line = frame.GetFileLineNumber().ToString() + Separator;
                     lineNumber += line;
                 }
+                ErrorHandler.ErrorLog(ex.ToString(), "SELMELIN.API:EventController:GetEventsByCategory", lineNumber);
                 var resp = new HttpResponseMessage(HttpStatusCode.InternalServerError)
                 {
                     StatusCode = HttpStatusCode.InternalServerError,
-                    Content = new StringContent("ERROR: " + ex.ToString() + "\r\n " +
-                    lineNumber + " " +
-                    (ex.InnerException != null ? ex.InnerException.ToString() : "")),
+                    Content = new StringContent("ERROR: An error has occured while processing your request"),
                     ReasonPhrase = "An error has occured while processing your request"
                 };
                 throw new HttpResponseException(resp);
@@ -136,12 +134,11 @@ namespace SELMELIN.Api.Controllers
                     string line = frame.GetFileLineNumber().ToString() + Separator;
                     lineNumber += line;
                 }
+                ErrorHandler.ErrorLog(ex.ToString(), "SELMELIN.API:EventController:GetEvent", lineNumber);
                 var resp = new HttpResponseMessage(HttpStatusCode.InternalServerError)
                 {
                     StatusCode = HttpStatusCode.InternalServerError,
-                    Content = new StringContent("ERROR: " + ex.ToString() + "\r\n " +
-                    lineNumber + " " +
-                    (ex.InnerException != null ? ex.InnerException.ToString() : "")),
+                    Content = new StringContent("ERROR: An error has occured while processing your request"),
                     ReasonPhrase = "An error has occured while processing your request"
                 };
                 throw new HttpResponseException(resp);
@@ -175,12 +172,11 @@ namespace SELMELIN.Api.Controllers
                     string line = frame.GetFileLineNumber().ToString() + Separator;
                     lineNumber += line;
                 }
+                ErrorHandler.ErrorLog(ex.ToString(), "SELMELIN.API:EventController:Participation", lineNumber);
                 var resp = new HttpResponseMessage(HttpStatusCode.InternalServerError)
                 {
                     StatusCode = HttpStatusCode.InternalServerError,
-                    Content = new StringContent("ERROR: " + ex.ToString() + "\r\n " +
-                    lineNumber + " " +
-                    (ex.InnerException != null ? ex.InnerException.ToString() : "")),
+                    Content = new StringContent("ERROR: An error has occured while processing your request"),
                     ReasonPhrase = "An error has occured while processing your request"
                 };
                 throw new HttpResponseException(resp);

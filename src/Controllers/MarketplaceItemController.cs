@@ -404,7 +404,7 @@ namespace SELMELIN.Api.Controllers
                 ApplicationDbContext context = HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>();
                 CompanyManager cmpyMgr = new CompanyManager(context);
                 List<POCOs.CompanyPerson> company = cmpyMgr.GetPersonCompanies(claim.UserId);
-                return productCategoryService.GetItemCategoryImageByProductCategoryId(category_id);
+                return productCategoryService.GetItemCategoryImageByProductCategoryId(category_id, company[0].company_id);
             }
             catch (Exception exception)
             {
@@ -507,7 +507,7 @@ namespace SELMELIN.Api.Controllers
                 ApplicationDbContext context = HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>();
                 CompanyManager cmpyMgr = new CompanyManager(context);
                 List<POCOs.CompanyPerson> company = cmpyMgr.GetPersonCompanies(claim.UserId);
-                return marketplaceOrderService.GetMarketPlaceOrderHistoryDetail(order_id, company[0].company_id);
+                return marketplaceOrderService.GetMarketPlaceOrderHistoryDetail(order_id, claim.UserId, company[0].company_id);
             }
             catch (Exception exception)
             {
@@ -539,7 +539,7 @@ namespace SELMELIN.Api.Controllers
                 ApplicationDbContext context = HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>();
                 CompanyManager cmpyMgr = new CompanyManager(context);
                 List<POCOs.CompanyPerson> company = cmpyMgr.GetPersonCompanies(claim.UserId);
-                return marketplaceOrderService.GetOrderHistoryBarCode(order_id);
+                return marketplaceOrderService.GetOrderHistoryBarCode(order_id, claim.UserId, company[0].company_id);
             }
             catch (Exception exception)
             {
@@ -625,7 +625,7 @@ namespace SELMELIN.Api.Controllers
             catch (Exception ex)
             {
                 string error_message = ex.Message;
-
+                ErrorHandler.ErrorLog(error_message, "SELMELIN.API:MarketplaceItemController:getShopifyProduct", person_Id);
                 return Request.CreateResponse(HttpStatusCode.InternalServerError);
             }
         }
@@ -703,7 +703,7 @@ namespace SELMELIN.Api.Controllers
                 ApplicationDbContext context = HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>();
                 CompanyManager cmpyMgr = new CompanyManager(context);
                 List<POCOs.CompanyPerson> company = cmpyMgr.GetPersonCompanies(claim.UserId);
-                return marketplaceOrderService.GetGiftOrderDetail(order_id, company[0].company_id);
+                return marketplaceOrderService.GetGiftOrderDetail(order_id, claim.UserId, company[0].company_id);
             }
             catch (Exception exception)
             {

@@ -35,10 +35,10 @@ namespace SELMELIN.Api.Controllers
                 var companyMng = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
                 List<CompanyPerson> persons = companyMng.GetPersonCompanies(claimsIdentity.UserId);
                 if (code == "BackgroundNotification")
-                { return MobileAppQue.UpdateMobileappBackgroundNotificationQueue(id); }
+                { return MobileAppQue.UpdateMobileappBackgroundNotificationQueue(id, claimsIdentity.UserId); }
                 else
                 {
-                    return MobileAppQue.UpdatePushQueNotificationQueue(id);
+                    return MobileAppQue.UpdatePushQueNotificationQueue(id, claimsIdentity.UserId);
                 }
 
             }
@@ -92,9 +92,14 @@ namespace SELMELIN.Api.Controllers
                     total_count = data.Count;
                     data = data.OrderByDescending(m => m.create_date).ToList();
                 }
+                else if (data != null)
+                {
+                    total_count = data.Count;
+                    data = data.OrderByDescending(m => m.create_date).ToList();
+                }
                 else if (push_queue_data == null && data == null)
                 {
-                    data = null;
+                    data = new List<NotificationDTO>();
                 }
                 data=        data.Skip(skd).Take(date.page_size).ToList();
                 returnDataobj.data = data;

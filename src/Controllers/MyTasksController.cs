@@ -405,12 +405,12 @@ namespace SELMELIN.Api.Controllers
                     }
                     else if (pgdata.status == "done_in_time")
                     {
-                       query_where = query_where + " and due_date >= now() ";
+                       query_where = query_where + " and due_date >= done_date ";
                         alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, 70, 80, order_by, direction, store_ids, query_where, 0, pgdata.page_size, page_number);
                     }
                     else if (pgdata.status == "done_over_due")
                     {
-                        query_where = query_where + " and due_date < now() ";
+                        query_where = query_where + " and due_date < done_date ";
                         alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, 70, 80, order_by, direction, store_ids, query_where, 0, pgdata.page_size, page_number);
                     }
                     else
@@ -642,11 +642,14 @@ namespace SELMELIN.Api.Controllers
 
         [System.Web.Http.Route("api/v{version:apiVersion}/MyTasks/GetDownloadFile")]
         [HttpGet]
+        [JWTAuthenticationFilter]
         public object GetFeedback(int feedback_id)
         {
             try
             {
-                SELMELIN.POCOs.Tasks.TaskFeedback file_records = tasksService.GetTaskeFeedbackByRecordID(feedback_id);
+                JWTAuthenticationIdentity authenticationIdentity = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
+                List<CompanyPerson> person = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(authenticationIdentity.UserId);
+                SELMELIN.POCOs.Tasks.TaskFeedback file_records = tasksService.GetTaskeFeedbackByRecordID(feedback_id, person[0].company_id);
         
                 //with file binary data
                 SELMELIN.POCOs.Tasks.TaskFeedback file_records_with_dt = tasksService.GetTaskFeedbackDataByRecordId(feedback_id);
@@ -758,7 +761,7 @@ namespace SELMELIN.Api.Controllers
                 string status_name = enumStatus.ToString();
                 if (result)
                 {
-                    return new { status = "Started", status_name, success = result };
+                    return new { status = (int)TaskStatus.Started, status_name, success = result };
                 }
                 return new { status = status.status, status_name, success = result };
 
@@ -799,7 +802,7 @@ namespace SELMELIN.Api.Controllers
             {
                 JWTAuthenticationIdentity authenticationIdentity = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
                 List<CompanyPerson> person = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(authenticationIdentity.UserId);
-                bool deletetask = tasksService.DeletePersonalTask(task_id);
+                bool deletetask = tasksService.DeletePersonalTask(task_id, authenticationIdentity.UserId, person[0].company_id);
 
                 return deletetask;
             }
@@ -961,7 +964,6 @@ namespace SELMELIN.Api.Controllers
                 {
                     task.chosen_assignees = datadto.chosen_assignees;
                 }
-                task.chosen_assignees = new List<int>();
                 task.all_users = true;
                 task.assigned_to_me = true;
                 task.State = datadto.State;
@@ -1247,7 +1249,7 @@ namespace SELMELIN.Api.Controllers
                     result.Content.Headers.ContentLength = stream1.Length;
                     return result;
                 }
-                throw new HttpResponseException(Request.CreateResponse(HttpStatusCode.NotFound));
+                return Request.CreateResponse(HttpStatusCode.NotFound);
             }
             catch(Exception ex)
             {
@@ -1296,12 +1298,12 @@ namespace SELMELIN.Api.Controllers
                 List<CompanyPerson> person = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(authenticationIdentity.UserId);
 
                 var vargetTasksForTeamWorkerNameValue = Request.RequestUri.ParseQueryString();
-                int statusFirst = Convert.ToInt32(vargetTasksForTeamWorkerNameValue["statusFirst"].ToString());
-                int statusSecond = Convert.ToInt32(vargetTasksForTeamWorkerNameValue["statusSecond"].ToString());
-                int currentFolder = Convert.ToInt32(vargetTasksForTeamWorkerNameValue["currentFolder"].ToString());
-                string orderBy = vargetTasksForTeamWorkerNameValue["orderBy"].ToString();
-                string direction = vargetTasksForTeamWorkerNameValue["direction"].ToString();
-                int page_number = vargetTasksForTeamWorkerNameValue.Count == 0 ? 0 : Convert.ToInt32(vargetTasksForTeamWorkerNameValue["skipNumber"].ToString());
+                int statusFirst = Convert.ToInt32(vargetTasksForTeamWorkerNameValue["statusFirst"]);
+                int statusSecond = Convert.ToInt32(vargetTasksForTeamWorkerNameValue["statusSecond"]);
+                int currentFolder = Convert.ToInt32(vargetTasksForTeamWorkerNameValue["currentFolder"]);
+                string orderBy = vargetTasksForTeamWorkerNameValue["orderBy"];
+                string direction = vargetTasksForTeamWorkerNameValue["direction"];
+                int page_number = vargetTasksForTeamWorkerNameValue.Count == 0 ? 0 : Convert.ToInt32(vargetTasksForTeamWorkerNameValue["skipNumber"]);
                 bool filter_assign_by_me = false;
 
                

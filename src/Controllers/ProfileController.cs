@@ -172,7 +172,7 @@ namespace SELMELIN.Api.Controllers
                         respmsg.Content.Headers.ContentLength = postImg.Length;
                         return respmsg;
                     }
-                    throw new HttpResponseException(Request.CreateResponse(HttpStatusCode.NotFound));
+                    return Request.CreateResponse(HttpStatusCode.NotFound);
                 }
                 //The request does not have any authenticated.
                 return Request.CreateResponse(HttpStatusCode.BadRequest);
@@ -200,7 +200,7 @@ namespace SELMELIN.Api.Controllers
                     PersonImage userImage = DataManager.SelectSingle<PersonImage>(" person_id=" + personInfo.person_id + "");
 
                     string img = string.Empty;
-                    if (userImage != null)
+                    if (userImage != null && userImage.image != null)
                     {
                         if (Convert.ToBase64String(userImage.image).Contains("/"))
                         {
@@ -327,7 +327,7 @@ namespace SELMELIN.Api.Controllers
                     PersonImage userImage = DataManager.SelectSingle<PersonImage>(" person_id=" + personInfo.person_id + "");
 
                     string img = string.Empty;
-                    if (userImage != null)
+                    if (userImage != null && userImage.image != null)
                     {
                         if (Convert.ToBase64String(userImage.image).Contains("/"))
                         {
@@ -501,7 +501,7 @@ namespace SELMELIN.Api.Controllers
             {
                 JWTAuthenticationIdentity user = System.Threading.Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
                 var m = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
-                return UserAddress.DeleteAddress(id);
+                return UserAddress.DeleteAddress(id, user.UserId);
             }
             catch (Exception e)
             {
@@ -520,7 +520,7 @@ namespace SELMELIN.Api.Controllers
             {
                 JWTAuthenticationIdentity user = System.Threading.Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
                 var m = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
-                return UserAddress.UpdateAddress(datas);
+                return UserAddress.UpdateAddress(datas, user.UserId);
             }
             catch (Exception e)
             {

@@ -151,6 +151,7 @@ namespace SELMELIN.Api.Controllers
 
                         if (totalReadBytes == 0)
                         {
+                            archive.Dispose();
                             File.Delete(filePath);
                             throw new Exception("No file attached to request");
                         }
@@ -172,9 +173,9 @@ namespace SELMELIN.Api.Controllers
         {
             try
             {
-                // Get the Path to the Cache Folder (where we are going to put the zip file)
+                // Get the Path to the person's folder in the Cache Folder (where we are going to put the zip file)
                 string filePath = null;
-                string _tempFolderPath = HostingEnvironment.MapPath("~/zipCache");
+                string _tempFolderPath = Path.Combine(HostingEnvironment.MapPath("~/zipCache"), (Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity).UserId.ToString());
 
                 // Check that the Cache Folder exists - if not create it
                 if (!Directory.Exists(_tempFolderPath))

@@ -14,6 +14,7 @@ using Microsoft.AspNet.Identity.Owin;
 namespace SELMELIN.Api.Controllers
 {
     [ApiVersion("1.0")]
+    [JWTAuthenticationFilter]
     public class ScorecardsController : ApiController
     {
 

@@ -93,7 +93,7 @@ namespace SELMELIN.Api.Controllers
                 var manager = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
                 var companies = manager.GetPersonCompanies(user.UserId);
 
-                return searchItemService.GetSearchItems(category_id);
+                return searchItemService.GetSearchItems(category_id, companies[0].company_id);
             }
             catch (Exception ex)
             {

@@ -24,6 +24,7 @@ using SELMELIN.POCOs.SPIFNew;
 namespace SELMELIN.Api.Controllers
 {
     [ApiVersion("1.0")]
+    [JWTAuthenticationFilter]
     public class SpifsController : ApiController
     {
 

@@ -69,7 +69,7 @@ namespace SELMELIN.Api.Controllers
                 var manager = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
                 var companies = manager.GetPersonCompanies(user.UserId);
 
-                return  MobileAppQue.UpdateMobileappBackgroundNotificationQueue(id); 
+                return  MobileAppQue.UpdateMobileappBackgroundNotificationQueue(id, user.UserId); 
             }
             catch (Exception ex)
             {

@@ -116,9 +116,10 @@ namespace SELMELIN.Data.Services
             return stored == files.Count;
         }
 
-        public TaskFeedback GetTaskeFeedbackByRecordID(int feedback_id)
+        public TaskFeedback GetTaskeFeedbackByRecordID(int feedback_id, int company_id)
         {
-            return Query<TaskFeedback>("select feedback_id, task_id, file_name from task_feedback where feedback_id = @feedback_id", new { feedback_id }).FirstOrDefault();
+            return Query<TaskFeedback>("select f.feedback_id, f.task_id, f.file_name from task_feedback f join task t on t.task_id = f.task_id " +
+                "where f.feedback_id = @feedback_id and t.company_id = @company_id", new { feedback_id, company_id }).FirstOrDefault();
         }
 
         public TaskFeedback GetTaskFeedbackDataByRecordId(int feedback_id)
@@ -158,10 +159,11 @@ namespace SELMELIN.Data.Services
             return task;
         }
 
-        /// <summary>Deletes a personal task: one its creator has assigned to themselves.</summary>
-        public bool DeletePersonalTask(int task_id)
+        /// <summary>Deletes a personal task of the person's: one they created in the company and assigned to themselves.</summary>
+        public bool DeletePersonalTask(int task_id, int person_id, int company_id)
         {
-            return Execute("delete from task where task_id = @task_id and assigned_to = create_user", new { task_id }) > 0;
+            return Execute("delete from task where task_id = @task_id and assigned_to = create_user and create_user = @person_id and company_id = @company_id",
+                new { task_id, person_id, company_id }) > 0;
         }
 
         /// <summary>Hands a task of the company to the chosen users (assignment_type 10); the new assignees, or null.</summary>

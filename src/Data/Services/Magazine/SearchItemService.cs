@@ -10,9 +10,10 @@ namespace SELMELIN.Data.Services.Magazine
         {
         }
 
-        public List<SearchItem> GetSearchItems(int category_id)
+        public List<SearchItem> GetSearchItems(int category_id, int company_id)
         {
-            return Query<SearchItem>("select * from search_item where search_category_id = @category_id order by name, id", new { category_id });
+            return Query<SearchItem>("select * from search_item where search_category_id = @category_id " +
+                "and search_category_id in (select id from search_category where company_id = @company_id) order by name, id", new { category_id, company_id });
         }
     }
 }

@@ -22,9 +22,9 @@ namespace SELMELIN.Data.Services.Marketplacenew
             };
         }
 
-        public ItemCategory GetItemCategoryImageByProductCategoryId(int category_id)
+        public ItemCategory GetItemCategoryImageByProductCategoryId(int category_id, int company_id)
         {
-            return Query<ItemCategory>("select item_category_id, image from item_category where item_category_id = @category_id", new { category_id }).FirstOrDefault();
+            return Query<ItemCategory>("select item_category_id, image from item_category where item_category_id = @category_id and company_id = @company_id", new { category_id, company_id }).FirstOrDefault();
         }
     }
 }

@@ -64,10 +64,10 @@ namespace SELMELIN.Data.Services.Marketplacenew
             return Orders("o.person_id = @person_id and (@deliver_option_id = 0 or o.deliver_option_id = @deliver_option_id)", new { person_id, company_id, deliver_option_id });
         }
 
-        /// <summary>The order with its items in itemList.</summary>
-        public MarketPlaceOrderDetail GetMarketPlaceOrderHistoryDetail(int order_id, int company_id)
+        /// <summary>The person's order with its items in itemList.</summary>
+        public MarketPlaceOrderDetail GetMarketPlaceOrderHistoryDetail(int order_id, int person_id, int company_id)
         {
-            var order = Orders("o.order_id = @order_id", new { order_id, company_id }).FirstOrDefault();
+            var order = Orders("o.order_id = @order_id and o.person_id = @person_id", new { order_id, person_id, company_id }).FirstOrDefault();
             if (order != null)
                 order.itemList = Query<itemcartDTO>("select l.item_id, l.quantity, l.price, l.reward_points, i.name from marketplace_order_item l " +
                     "join item i on i.item_id = l.item_id where l.order_id = @order_id order by i.name", new { order_id });
@@ -82,10 +82,10 @@ namespace SELMELIN.Data.Services.Marketplacenew
                 " group by o.order_id order by o.order_id desc", parameters);
         }
 
-        /// <summary>The order's code and a QR code of it as a base64 PNG; null for an unknown order.</summary>
-        public object GetOrderHistoryBarCode(int order_id)
+        /// <summary>The order's code and a QR code of it as a base64 PNG; null for an order that is not the person's in the company.</summary>
+        public object GetOrderHistoryBarCode(int order_id, int person_id, int company_id)
         {
-            var code = Scalar<string>("select code from marketplace_order where order_id = @order_id", new { order_id });
+            var code = Scalar<string>("select code from marketplace_order where order_id = @order_id and person_id = @person_id and company_id = @company_id", new { order_id, person_id, company_id });
             if (code == null)
                 return null;
             using (var generator = new QRCodeGenerator())
@@ -101,9 +101,9 @@ namespace SELMELIN.Data.Services.Marketplacenew
             return Query<GiftOrderDetail>(GiftOrderSql + "o.person_id = @person_id order by o.order_id desc", new { person_id, company_id });
         }
 
-        public GiftOrderDetail GetGiftOrderDetail(int order_id, int company_id)
+        public GiftOrderDetail GetGiftOrderDetail(int order_id, int person_id, int company_id)
         {
-            return Query<GiftOrderDetail>(GiftOrderSql + "o.order_id = @order_id", new { order_id, company_id }).FirstOrDefault();
+            return Query<GiftOrderDetail>(GiftOrderSql + "o.order_id = @order_id and o.person_id = @person_id", new { order_id, person_id, company_id }).FirstOrDefault();
         }
     }
 }

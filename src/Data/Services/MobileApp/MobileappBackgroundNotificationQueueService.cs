@@ -14,15 +14,15 @@ namespace SELMELIN.Data.Services.MobileApp
         {
         }
 
-        /// <summary>Marks the background notification read; false when there is none with that id.</summary>
-        public bool UpdateMobileappBackgroundNotificationQueue(int id)
+        /// <summary>Marks the person's background notification read; false when the person has none with that id.</summary>
+        public bool UpdateMobileappBackgroundNotificationQueue(int id, int person_id)
         {
-            return Execute("update mobileapp_background_notification_queue set status = 1 where id = @id", new { id }) > 0;
+            return Execute("update mobileapp_background_notification_queue set status = 1 where id = @id and person_id = @person_id", new { id, person_id }) > 0;
         }
 
-        public bool UpdatePushQueNotificationQueue(int id)
+        public bool UpdatePushQueNotificationQueue(int id, int person_id)
         {
-            return new PushQueueService(connString, provider, filesConnString, filesProvider).UpdatePushQueueStatus(id);
+            return new PushQueueService(connString, provider, filesConnString, filesProvider).UpdatePushQueueStatus(id, person_id);
         }
 
         /// <summary>The person's background notifications, newest first; only those created after input.create_date when it is a date.</summary>

@@ -8,10 +8,10 @@ namespace SELMELIN.Data.Services.Push
         {
         }
 
-        /// <summary>Marks the push message read; false when there is none with that id.</summary>
-        public bool UpdatePushQueueStatus(int push_id)
+        /// <summary>Marks the push message (of person_id, when it is given) read; false when there is none with that id.</summary>
+        public bool UpdatePushQueueStatus(int push_id, int? person_id = null)
         {
-            return Execute("update push_queue set status = 1 where push_id = @push_id", new { push_id }) > 0;
+            return Execute("update push_queue set status = 1 where push_id = @push_id and (cast(@person_id as int) is null or person_id = @person_id)", new { push_id, person_id }) > 0;
         }
     }
 }

@@ -17,16 +17,17 @@ namespace SELMELIN.Data.Services.Users
                 new { company_id, person_id });
         }
 
-        public bool DeleteAddress(int id)
+        public bool DeleteAddress(int id, int person_id)
         {
-            return Execute("delete from user_address where user_address_id = @id", new { id }) > 0;
+            return Execute("delete from user_address where user_address_id = @id and person_id = @person_id", new { id, person_id }) > 0;
         }
 
-        /// <summary>Saves the address's fields; the default changes only through SetdefaultAddress.</summary>
-        public bool UpdateAddress(Useraddress_DTO datas)
+        /// <summary>Saves the fields of the person's address; the default changes only through SetdefaultAddress.</summary>
+        public bool UpdateAddress(Useraddress_DTO datas, int person_id)
         {
             return Execute("update user_address set name = @name, address = @address, city = @city, postcode = @postcode, country = @country, phone = @phone " +
-                "where user_address_id = @user_address_id", datas) > 0;
+                "where user_address_id = @user_address_id and person_id = @person_id",
+                new { datas.name, datas.address, datas.city, datas.postcode, datas.country, datas.phone, datas.user_address_id, person_id }) > 0;
         }
 
         /// <summary>Adds the address (or saves it when it has an id) for the person, and makes it the default when is_default.</summary>
@@ -35,7 +36,7 @@ namespace SELMELIN.Data.Services.Users
             datas.person_id = person_id;
             datas.company_id = company_id;
             if (datas.user_address_id > 0)
-                UpdateAddress(datas);
+                UpdateAddress(datas, person_id);
             else
                 datas.user_address_id = Scalar<int>("insert into user_address(company_id, person_id, name, address, city, postcode, country, phone) " +
                     "values (@company_id, @person_id, @name, @address, @city, @postcode, @country, @phone) returning user_address_id", datas);

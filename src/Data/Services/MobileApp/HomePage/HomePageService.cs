@@ -20,10 +20,10 @@ namespace SELMELIN.Data.Services.MobileApp.HomePage
                 new { company_id, loadImage });
         }
 
-        /// <summary>One item's image (item_id and image), null when there is no such item.</summary>
-        public object GetHomepageItemImageById(int item_id)
+        /// <summary>One item's image (item_id and image), null when the company has no such item.</summary>
+        public object GetHomepageItemImageById(int item_id, int company_id)
         {
-            return Query<HomePageItem>("select item_id, image from home_page_item where item_id = @item_id", new { item_id })
+            return Query<HomePageItem>("select item_id, image from home_page_item where item_id = @item_id and company_id = @company_id", new { item_id, company_id })
                 .Select(i => new { i.item_id, i.image }).FirstOrDefault();
         }
     }
