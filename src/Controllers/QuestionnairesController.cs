@@ -35,15 +35,15 @@ namespace SELMELIN.Api.Controllers
             try
             {
                 JWTAuthenticationIdentity identity = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
-                CompanyManager s = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
-                QuestionnaireManager g = new QuestionnaireManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
-                var personCompanies = s.GetPersonCompanies(identity.UserId);
-                var Questionnaires = s.GetAvailableQuestionnairesHeaders(identity.UserId, personCompanies[0].company_id);
+                CompanyManager companyMng = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
+                QuestionnaireManager questionnaireMng = new QuestionnaireManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
+                var personCompanies = companyMng.GetPersonCompanies(identity.UserId);
+                var Questionnaires = companyMng.GetAvailableQuestionnairesHeaders(identity.UserId, personCompanies[0].company_id);
                 List<FullQuestionnaireDTO> returnValues = new List<FullQuestionnaireDTO>();
                 var relatedTeams = CompanyManager.GetStoresByPersonID(personCompanies[0].company_id, identity.UserId);
                 foreach (var item in Questionnaires)
                 {
-                    var response = g.GetAvailableQuestionnaireMobileData(item.questionnaire_id, personCompanies[0].company_id);
+                    var response = questionnaireMng.GetAvailableQuestionnaireMobileData(item.questionnaire_id, personCompanies[0].company_id);
                     response.RelatedTeamsIDs = relatedTeams.Select(t => t.store_id).ToList();
                     returnValues.Add(response);
                 }
@@ -69,27 +69,27 @@ namespace SELMELIN.Api.Controllers
         public EvaluationAnswerSubmitResponse SubmitMobileEvaluationAnswer(MobileEvaluationAnswerDTO data)
         {
             JWTAuthenticationIdentity identity = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
-            CompanyManager s = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
-            QuestionnaireManager g = new QuestionnaireManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
-            CompanyPerson personCompany = s.GetPersonCompanies(identity.UserId).FirstOrDefault();
+            CompanyManager companyMng = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
+            QuestionnaireManager questionnaireMng = new QuestionnaireManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
+            CompanyPerson personCompany = companyMng.GetPersonCompanies(identity.UserId).FirstOrDefault();
             if (personCompany == null)
             {
-                return new EvaluationAnswerSubmitResponse(false, (decimal)30, "User could not be located")
+                return new EvaluationAnswerSubmitResponse(false, 30, "User could not be located")
                 {
                     mobile_answer_id = data.mobile_answer_id.ToString(),
                     questionnaire_id = data.questionnaire_id
                 };
             }
-            else if (g.GetQuestionnaireAnswerIDFromMobileID(data.mobile_answer_id) == 0)
+            else if (questionnaireMng.GetQuestionnaireAnswerIDFromMobileID(data.mobile_answer_id) == 0)
             {
-                var mobileEval = g.CreateMobileEvaluationAnswer(data, personCompany.person_id, personCompany.company_id);
+                var mobileEval = questionnaireMng.CreateMobileEvaluationAnswer(data, personCompany.person_id, personCompany.company_id);
                 mobileEval.mobile_answer_id = data.mobile_answer_id.ToString();
                 mobileEval.questionnaire_id = data.questionnaire_id;
                 return mobileEval;
             }
             else
             {
-                return new EvaluationAnswerSubmitResponse(true, (decimal)10, "Update not supported yet")
+                return new EvaluationAnswerSubmitResponse(true, 10, "Update not supported yet")
                 {
                     mobile_answer_id = data.mobile_answer_id.ToString(),
                     questionnaire_id = data.questionnaire_id
@@ -235,15 +235,15 @@ namespace SELMELIN.Api.Controllers
             try
             {
                 JWTAuthenticationIdentity identity = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
-                CompanyManager s = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
-                QuestionnaireManager g = new QuestionnaireManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
-                var personCompanies = s.GetPersonCompanies(identity.UserId);
-                var Questionnaires = s.GetAvailableQuestionnairesHeadersById(identity.UserId, personCompanies[0].company_id, id);
+                CompanyManager companyMng = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
+                QuestionnaireManager questionnaireMng = new QuestionnaireManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
+                var personCompanies = companyMng.GetPersonCompanies(identity.UserId);
+                var Questionnaires = companyMng.GetAvailableQuestionnairesHeadersById(identity.UserId, personCompanies[0].company_id, id);
                 List<FullQuestionnaireDTO> returnValues = new List<FullQuestionnaireDTO>();
                 var relatedTeams = CompanyManager.GetStoresByPersonID(personCompanies[0].company_id, identity.UserId);
                 foreach (var item in Questionnaires)
                 {
-                    var response = g.GetAvailableQuestionnaireMobileData(item.questionnaire_id, personCompanies[0].company_id);
+                    var response = questionnaireMng.GetAvailableQuestionnaireMobileData(item.questionnaire_id, personCompanies[0].company_id);
                     response.RelatedTeamsIDs = relatedTeams.Select(t => t.store_id).ToList();
                     returnValues.Add(response);
                 }
