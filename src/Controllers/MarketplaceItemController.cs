@@ -146,8 +146,7 @@ namespace SELMELIN.Api.Controllers
         {
             try
             {
-                int index = 0;
-                index = page_size * (page_no - 1);
+                int index = page_size * (page_no - 1);
                 ItemReviewdataByPagiDTO objdata = new ItemReviewdataByPagiDTO();
                 JWTAuthenticationIdentity claim = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
                 var context = HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>();
@@ -323,15 +322,15 @@ namespace SELMELIN.Api.Controllers
                 ApplicationDbContext context = HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>();
                 CompanyManager cmpyMgr = new CompanyManager(context);
                 List<POCOs.CompanyPerson> company = cmpyMgr.GetPersonCompanies(claim.UserId);
-                var itemCarData = marketplaceOrderService.UpsertMarketplaceOrderByApi(orderDetail, claim.UserId, company[0].company_id);
-                var status = walletBalanceServices.UpsertcalculateBalanceByApi(orderDetail.itemList, itemCarData, claim.UserId, company[0].company_id);
+                var order_id = marketplaceOrderService.UpsertMarketplaceOrderByApi(orderDetail, claim.UserId, company[0].company_id);
+                var status = walletBalanceServices.UpsertcalculateBalanceByApi(orderDetail.itemList, order_id, claim.UserId, company[0].company_id);
                 if (status)
                     marketplaceOrderService.DeleteMarketplaceItem(company[0].person_id);
 
                 var result = new
                 {
                     status = status,
-                    order_status = (itemCarData > 0) ? true : false
+                    order_status = order_id > 0
                 };
 
 
@@ -607,14 +606,12 @@ namespace SELMELIN.Api.Controllers
                 request.Method = "GET";
                 request.Credentials = new System.Net.NetworkCredential("<SHOPIFY_API_KEY>", "<SHOPIFY_API_PASSWORD>");
 
-                System.Net.HttpWebResponse httpResponse = null;
-                httpResponse = (System.Net.HttpWebResponse)request.GetResponse();
+                System.Net.HttpWebResponse httpResponse = (System.Net.HttpWebResponse)request.GetResponse();
                 string jsonResult = null;
                 using (System.IO.Stream stream = httpResponse.GetResponseStream())
                 {
                     //Fetch Response JSON
                     jsonResult = new System.IO.StreamReader(stream).ReadToEnd();
-                    System.Web.Script.Serialization.JavaScriptSerializer jsChecList = new System.Web.Script.Serialization.JavaScriptSerializer();
 
                     Products Proresult = JsonConvert.DeserializeObject<Products>(jsonResult);
                     shopifyMng.AddShopifyProducts(Proresult);

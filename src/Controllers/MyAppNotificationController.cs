@@ -55,13 +55,12 @@ namespace SELMELIN.Api.Controllers
         [HttpPost]
         [JWTAuthenticationFilter]
         [Route("api/v{version:apiVersion}/MyAppNotification/getnotification")]
-        public object Getnotification(InputNotificationDTO date)
+        public object Getnotification(InputNotificationDTO input)
         {
             try
             {
                 int total_count = 0;
-                int skd = 0;
-                skd = date.page_size * (date.page_no - 1);
+                int skip = input.page_size * (input.page_no - 1);
 
                 List<NotificationDTO> data = null;
                 List<NotificationDTO> push_queue_data = null;
@@ -69,15 +68,15 @@ namespace SELMELIN.Api.Controllers
                 JWTAuthenticationIdentity claimsIdentity = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
                 var companyMng = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>());
                 List<CompanyPerson> persons = companyMng.GetPersonCompanies(claimsIdentity.UserId);
-                if (date.create_date != "" && date.create_date != null)
+                if (input.create_date != "" && input.create_date != null)
                 {
-                    data = MobileAppQue.GetNotification(persons[0].person_id, persons[0].company_id, date);
-                    push_queue_data = MobileAppQue.GetPushQue(persons[0].person_id, persons[0].company_id, date);
+                    data = MobileAppQue.GetNotification(persons[0].person_id, persons[0].company_id, input);
+                    push_queue_data = MobileAppQue.GetPushQue(persons[0].person_id, persons[0].company_id, input);
                 }
                 else
                 {
-                     data = MobileAppQue.GetNotification(persons[0].person_id, persons[0].company_id, date);
-                    push_queue_data = MobileAppQue.GetPushQue(persons[0].person_id, persons[0].company_id, date);
+                     data = MobileAppQue.GetNotification(persons[0].person_id, persons[0].company_id, input);
+                    push_queue_data = MobileAppQue.GetPushQue(persons[0].person_id, persons[0].company_id, input);
 
                 }
                 if (data != null && push_queue_data != null)
@@ -101,7 +100,7 @@ namespace SELMELIN.Api.Controllers
                 {
                     data = new List<NotificationDTO>();
                 }
-                data=        data.Skip(skd).Take(date.page_size).ToList();
+                data=        data.Skip(skip).Take(input.page_size).ToList();
                 returnDataobj.data = data;
                 returnDataobj.syncDate = DateTime.Now ;
                 returnDataobj.count = total_count;
