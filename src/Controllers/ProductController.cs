@@ -206,7 +206,7 @@ namespace SELMELIN.Api.Controllers
                         ProductPersonFavoriteDetail favorite = new ProductPersonFavoriteDetail
                         {
                             mag_product_id = model.product_id,
-                            person_id = (int)user.UserId
+                            person_id = user.UserId
                         };
 
                         var saved = productPersonFavoriteService.UpsertProductPersonFavorite(favorite, user.UserId, companies[0].company_id);

@@ -54,8 +54,8 @@ namespace SELMELIN.Api.Controllers
             try
             {
                 JWTAuthenticationIdentity user = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
-                var m = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
-                return personMng.GetStoresByPersonID(m[0].company_id, user.UserId);
+                var companies = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
+                return personMng.GetStoresByPersonID(companies[0].company_id, user.UserId);
             }
             catch (Exception e)
             {
@@ -126,8 +126,7 @@ namespace SELMELIN.Api.Controllers
                 {
                     if (personMng.SaveProfilePicture(userName, stream))
                     {
-                        PersonImage personImage = null;
-                        personImage = ProfileRepo.PersonImage(userName);
+                        PersonImage personImage = ProfileRepo.PersonImage(userName);
                         if (personImage == null)
                         {
                             _profileImage.image = "/Images/empty_avatar_icon.jpg";
@@ -195,7 +194,7 @@ namespace SELMELIN.Api.Controllers
 
                 if (user.IsAuthenticated)
                 {
-                    var m = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
+                    var companies = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
                     person personInfo = DataManager.SelectSingle<person>(" lower(username)='" + user.UserName.ToLower().Replace("'", "") + "' ");
                     PersonImage userImage = DataManager.SelectSingle<PersonImage>(" person_id=" + personInfo.person_id + "");
 
@@ -237,21 +236,21 @@ namespace SELMELIN.Api.Controllers
                     Enums.InterestedIn interestedInTypeVal = (Enums.InterestedIn)personInfo.interestedin;
                     string interestedInTypeName = interestedInTypeVal.ToString();
 
-                    Person doctor_DT = personMng.GetPeoplename(personInfo.default_pharmacy_id);
-                    string doctorname = "";
+                    Person defaultPharmacy = personMng.GetPeoplename(personInfo.default_pharmacy_id);
+                    string pharmacyName = "";
 
-                    if (doctor_DT == null)
+                    if (defaultPharmacy == null)
                     {
-                        doctorname = "";
+                        pharmacyName = "";
                     }
                     else
                     {
-                        doctorname = doctor_DT.first_name;
+                        pharmacyName = defaultPharmacy.first_name;
                     }
 
                     int total_order = personMng.Getorderbyuser(personInfo.person_id);
                     int total_reward = personMng.Gettotalrewardbyuser(personInfo.person_id);
-                    PersonRoleByTeam storeandrole = personMng.GetRoleandStorebyuser(storeidkey, personInfo.person_id,m[0].company_id);
+                    PersonRoleByTeam storeandrole = personMng.GetRoleandStorebyuser(storeidkey, personInfo.person_id,companies[0].company_id);
                     string userstore = "";
                     string userrolename = "";
 
@@ -277,17 +276,17 @@ namespace SELMELIN.Api.Controllers
                         person_id = personInfo.person_id,
                         timezone_id = personInfo.timezone_id,
                         image = img,
-                        memberCustomFields = memberCustomFieldService.GetMemberCustomFields(m[0].company_id, personInfo.person_id),
+                        memberCustomFields = memberCustomFieldService.GetMemberCustomFields(companies[0].company_id, personInfo.person_id),
                         default_pharmacy_id = personInfo.default_pharmacy_id,
                         default_mobile_language_id = personInfo.default_mobile_language_id,
                         min_favorite_pharmacy = personInfo.min_favorite_pharmacy,
-                        favouritePharmacy = userFavPOIService.GetUserFavouritePOI(personInfo.person_id, m[0].company_id),
+                        favouritePharmacy = userFavPOIService.GetUserFavouritePOI(personInfo.person_id, companies[0].company_id),
                         gender = personInfo.gender,
                         skin_type = personInfo.skin_type,
                         favorite = personInfo.favorite,
                         skin_type_name = skin_type_name,
                         favorite_name = favorite_type_name,
-                        default_pharmacy_name = doctorname,
+                        default_pharmacy_name = pharmacyName,
                         total_order = total_order,
                         total_reward = total_reward,
                         birthdate = personInfo.birthdate,
@@ -322,7 +321,7 @@ namespace SELMELIN.Api.Controllers
 
                 if (user.IsAuthenticated)
                 {
-                    var m = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
+                    var companies = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
                     person personInfo = DataManager.SelectSingle<person>(" lower(username)='" + user.UserName.ToLower().Replace("'", "") + "' ");
                     PersonImage userImage = DataManager.SelectSingle<PersonImage>(" person_id=" + personInfo.person_id + "");
 
@@ -339,7 +338,7 @@ namespace SELMELIN.Api.Controllers
                         }
                     }
 
-                    PersonRoleByTeam storeandrole = personMng.GetRoleandStorebyuser(storeidkey, personInfo.person_id,m[0].company_id);
+                    PersonRoleByTeam storeandrole = personMng.GetRoleandStorebyuser(storeidkey, personInfo.person_id,companies[0].company_id);
                     string userstore = "";
                     string userrolename = "";
 
@@ -481,8 +480,8 @@ namespace SELMELIN.Api.Controllers
             try
             {
                 JWTAuthenticationIdentity user = System.Threading.Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
-                var m = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
-                return UserAddress.UserAddressList(m[0].company_id, m[0].person_id);
+                var companies = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
+                return UserAddress.UserAddressList(companies[0].company_id, companies[0].person_id);
             }
             catch (Exception e)
             {
@@ -500,7 +499,7 @@ namespace SELMELIN.Api.Controllers
             try
             {
                 JWTAuthenticationIdentity user = System.Threading.Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
-                var m = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
+                var companies = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
                 return UserAddress.DeleteAddress(id, user.UserId);
             }
             catch (Exception e)
@@ -519,7 +518,7 @@ namespace SELMELIN.Api.Controllers
             try
             {
                 JWTAuthenticationIdentity user = System.Threading.Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
-                var m = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
+                var companies = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
                 return UserAddress.UpdateAddress(datas, user.UserId);
             }
             catch (Exception e)
@@ -538,9 +537,9 @@ namespace SELMELIN.Api.Controllers
             try
             {
                 JWTAuthenticationIdentity user = System.Threading.Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
-                var m = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
+                var companies = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
                 datas.person_id = user.UserId;
-                return UserAddress.UpsertAddress(datas,user.UserId,m[0].company_id);
+                return UserAddress.UpsertAddress(datas,user.UserId,companies[0].company_id);
             }
             catch (Exception e)
             {
@@ -558,7 +557,7 @@ namespace SELMELIN.Api.Controllers
             try
             {
                 JWTAuthenticationIdentity user = System.Threading.Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
-                var m = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
+                var companies = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(user.UserId);
                 return UserAddress.SetdefaultAddress(id, user.UserId);
             }
             catch (Exception e)
