@@ -47,17 +47,12 @@ namespace SELMELIN.Api.Controllers
         {
             try
             {
-                int task_id = id;
-                string Title = string.Empty;
-
-                string Description = string.Empty;
-
                 List<taskdetailDTOMobile> subtask = new List<taskdetailDTOMobile>();
 
                 taskdetailDTOMobile data = new taskdetailDTOMobile();
                 JWTAuthenticationIdentity authenticationIdentity = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
                 List<CompanyPerson> person = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(authenticationIdentity.UserId);
-                TaskViewFullDTO datatask = tasksService.GetTaskViewFullDTOByTaskIDApi(task_id, person[0].company_id, authenticationIdentity.UserId);
+                TaskViewFullDTO datatask = tasksService.GetTaskViewFullDTOByTaskIDApi(id, person[0].company_id, authenticationIdentity.UserId);
                 data.status = datatask.TaskViewDTO.status;
                 data.assignment_type = datatask.TaskViewDTO.assignment_type;
                 data.required_file_type = datatask.TaskViewDTO.required_file_type;
@@ -109,23 +104,23 @@ namespace SELMELIN.Api.Controllers
                 {
                     data.priority = "Invalid";
                 }
-                if (datatask.TaskViewDTO.status == 35)
+                if (datatask.TaskViewDTO.status == (int)TaskStatus.NotStarted)
                 {
                     data.status_name = "Not Started";
                 }
-                else if (datatask.TaskViewDTO.status == 40)
+                else if (datatask.TaskViewDTO.status == (int)TaskStatus.Started)
                 {
                     data.status_name = "Started";
                 }
-                else if (datatask.TaskViewDTO.status == 50)
+                else if (datatask.TaskViewDTO.status == (int)TaskStatus.Cancelled)
                 {
                     data.status_name = "Cancelled";
                 }
-                else if (datatask.TaskViewDTO.status == 55)
+                else if (datatask.TaskViewDTO.status == (int)TaskStatus.NotDoable)
                 {
                     data.status_name = "Not Doable";
                 }
-                else if (datatask.TaskViewDTO.status == 70)
+                else if (datatask.TaskViewDTO.status == (int)TaskStatus.Done)
                 {
                     data.status_name = "Done";
                 }
@@ -177,24 +172,24 @@ namespace SELMELIN.Api.Controllers
                             }).ToList();
                         }
 
-                        if (task.status == 35)
+                        if (task.status == (int)TaskStatus.NotStarted)
                         {
                             task.full_name_of_assignee = "Not Started";
                         }
-                        else if (task.status == 40)
+                        else if (task.status == (int)TaskStatus.Started)
                         {
                             task.full_name_of_assignee = "Started";
                         }
 
-                        else if (task.status == 50)
+                        else if (task.status == (int)TaskStatus.Cancelled)
                         {
                             task.full_name_of_assignee = "Cancelled";
                         }
-                        else if (task.status == 55)
+                        else if (task.status == (int)TaskStatus.NotDoable)
                         {
                             task.full_name_of_assignee = "Not Doable";
                         }
-                        else if (task.status == 70)
+                        else if (task.status == (int)TaskStatus.Done)
                         {
                             task.full_name_of_assignee = "Done";
                         }
@@ -250,24 +245,24 @@ namespace SELMELIN.Api.Controllers
                     bool result = tasksService.StartTask(authenticationIdentity.UserId, person[0].company_id, task_id, false);
                     if (result)
                     {
-                        return new { status = 40, status_name = "Started", success = result };
+                        return new { status = (int)TaskStatus.Started, status_name = "Started", success = result };
                     }
-                    return new { status = 35, status_name = "Not Started", success = result };
+                    return new { status = (int)TaskStatus.NotStarted, status_name = "Not Started", success = result };
                 }
                 else if (status == 6)
                 {
                     bool results = tasksService.DoneTask(authenticationIdentity.UserId, person[0].company_id, authenticationIdentity.Name, task_id);
                     if (results)
                     {
-                        return new { status = 70, status_name = "Done", success = results };
+                        return new { status = (int)TaskStatus.Done, status_name = "Done", success = results };
                     }
-                    return new { status = 35, status_name = "Not Started", success = results };
+                    return new { status = (int)TaskStatus.NotStarted, status_name = "Not Started", success = results };
                 }
                 else if (status == 11)
                 {
                     bool result = tasksService.StopTask(authenticationIdentity.UserId, person[0].company_id, task_id);
 
-                    return new { status = 35, status_name = "Not Started", success = result };
+                    return new { status = (int)TaskStatus.NotStarted, status_name = "Not Started", success = result };
                 }
                 return false;
             }
@@ -345,21 +340,18 @@ namespace SELMELIN.Api.Controllers
         {
             try
             {
-                int page_number = 0;
-                page_number = pgdata.page_size * (pgdata.page_no - 1);
+                int offset = pgdata.page_size * (pgdata.page_no - 1);
 
                 SELMELIN.POCOs.Tasks.TaskByPagiDTO datavalue = new POCOs.Tasks.TaskByPagiDTO();
 
                 MyTasksFilters myTasksFilters = new MyTasksFilters();
                 JWTAuthenticationIdentity authenticationIdentity = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
                 List<CompanyPerson> person = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(authenticationIdentity.UserId);
-                var parameters = Request.RequestUri.ParseQueryString();
                 string order_by = "deadline";
-                int from_status_id = 35;
-                int to_status_id = 40;
+                int from_status_id = (int)TaskStatus.NotStarted;
+                int to_status_id = (int)TaskStatus.Started;
                 string direction = "ASC";
-                int competion_type1 = 60;
-                string date = pgdata.date;
+                int completion_type = 60;
                 myTasksFilters.filter_date_from = pgdata.date;
                 string query_where = tasksService.ConstructWhereForTaskFiltres(myTasksFilters);
                 List<int> store_ids = new List<int>();
@@ -380,42 +372,42 @@ namespace SELMELIN.Api.Controllers
                 {
                     if (pgdata.basestatus == "all_tasks")
                     {
-                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, from_status_id, to_status_id, order_by, direction, store_ids, query_where, competion_type1, pgdata.page_size, page_number);
+                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, from_status_id, to_status_id, order_by, direction, store_ids, query_where, completion_type, pgdata.page_size, offset);
                         ///get all done task
-                        donetasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, 70, 80, order_by, direction, store_ids, query_where, 0, pgdata.page_size, page_number);
+                        donetasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, (int)TaskStatus.Done, 80, order_by, direction, store_ids, query_where, 0, pgdata.page_size, offset);
                     }
                     else if (pgdata.basestatus == "to_do")
                     {
-                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, from_status_id, 0, order_by, direction, store_ids, query_where, competion_type1, pgdata.page_size, page_number);
+                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, from_status_id, 0, order_by, direction, store_ids, query_where, completion_type, pgdata.page_size, offset);
                     }
                     else if (pgdata.basestatus == "started")
                     {
-                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, 40, to_status_id, order_by, direction, store_ids, query_where, competion_type1, pgdata.page_size, page_number);
+                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, (int)TaskStatus.Started, to_status_id, order_by, direction, store_ids, query_where, completion_type, pgdata.page_size, offset);
                     }
                     else
                     {
-                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, from_status_id, to_status_id, order_by, direction, store_ids, query_where, competion_type1, pgdata.page_size, page_number);
+                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, from_status_id, to_status_id, order_by, direction, store_ids, query_where, completion_type, pgdata.page_size, offset);
                     }
                 }
                 else
                 {
                     if (pgdata.status == "done_tasks")
                     {
-                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, 70, 80, order_by, direction, store_ids, query_where, 0, pgdata.page_size, page_number);
+                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, (int)TaskStatus.Done, 80, order_by, direction, store_ids, query_where, 0, pgdata.page_size, offset);
                     }
                     else if (pgdata.status == "done_in_time")
                     {
                        query_where = query_where + " and due_date >= done_date ";
-                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, 70, 80, order_by, direction, store_ids, query_where, 0, pgdata.page_size, page_number);
+                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, (int)TaskStatus.Done, 80, order_by, direction, store_ids, query_where, 0, pgdata.page_size, offset);
                     }
                     else if (pgdata.status == "done_over_due")
                     {
                         query_where = query_where + " and due_date < done_date ";
-                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, 70, 80, order_by, direction, store_ids, query_where, 0, pgdata.page_size, page_number);
+                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, (int)TaskStatus.Done, 80, order_by, direction, store_ids, query_where, 0, pgdata.page_size, offset);
                     }
                     else
                     {
-                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, from_status_id, to_status_id, order_by, direction, store_ids, query_where, competion_type1, pgdata.page_size, page_number);
+                        alltasks = tasksService.GetAllTasksByStatus(authenticationIdentity.UserId, person[0].company_id, from_status_id, to_status_id, order_by, direction, store_ids, query_where, completion_type, pgdata.page_size, offset);
                     }
                 }
 
@@ -468,24 +460,24 @@ namespace SELMELIN.Api.Controllers
 
                 foreach (testDtoAlldata t in alltask)
                 {
-                    if (t.status == 40)
+                    if (t.status == (int)TaskStatus.Started)
                     {
                         t.status_id = "Started";
                     }
-                    else if (t.status == 70)
+                    else if (t.status == (int)TaskStatus.Done)
                     {
                         t.status_id = "Done";
                     }
-                    else if (t.status == 35)
+                    else if (t.status == (int)TaskStatus.NotStarted)
                     {
                         t.status_id = "Not Started";
                     }
-                    else if (t.status == 55)
+                    else if (t.status == (int)TaskStatus.NotDoable)
                     {
                         t.status_id = "Not Doable";
                     }
                     
-                    if (!(pgdata.basestatus == "to_do" && t.status == 55) && !(pgdata.basestatus == "to_do" && t.status == 40))
+                    if (!(pgdata.basestatus == "to_do" && t.status == (int)TaskStatus.NotDoable) && !(pgdata.basestatus == "to_do" && t.status == (int)TaskStatus.Started))
                     {
                     alltaskdone.Add(new POCOs.Tasks.testDtoAlldata
                     {
@@ -544,9 +536,9 @@ namespace SELMELIN.Api.Controllers
                 bool result = tasksService.CannotBeDoneByApi(authenticationIdentity.UserId, person[0].company_id, datadto.Storeid, datadto.task_id, datadto.comments, exception_returned);
                 if (result)
                 {
-                    return new { status = 55, status_name = "Not Doable", success = result };
+                    return new { status = (int)TaskStatus.NotDoable, status_name = "Not Doable", success = result };
                 }
-                return new { status = 35, status_name = "Not Started", success = result };
+                return new { status = (int)TaskStatus.NotStarted, status_name = "Not Started", success = result };
             }
 
             catch (Exception ex)
@@ -569,19 +561,19 @@ namespace SELMELIN.Api.Controllers
                 bool result = tasksService.UpdateQuickResponsebyApi(data, authenticationIdentity.UserId, person[0].company_id);
                 StatusDTO status = taskActionService.GetstatusByid(data.task_id, person[0].company_id);
                 string status_name = "";
-                if (status.status == 40)
+                if (status.status == (int)TaskStatus.Started)
                 {
                     status_name = "Started";
                 }
-                else if (status.status == 70)
+                else if (status.status == (int)TaskStatus.Done)
                 {
                     status_name = "Done";
                 }
-                else if (status.status == 35)
+                else if (status.status == (int)TaskStatus.NotStarted)
                 {
                     status_name = "Not Started";
                 }
-                else if (status.status == 55)
+                else if (status.status == (int)TaskStatus.NotDoable)
                 {
                     status_name = "Not Doable";
                 }
@@ -611,19 +603,19 @@ namespace SELMELIN.Api.Controllers
                 bool result = tasksService.UploadFeedBackByApi(data.task_id, data.Files, authenticationIdentity.UserId, person[0].company_id);
                 StatusDTO status = taskActionService.GetstatusByid(data.task_id, person[0].company_id);
                 string status_name = "";
-                if (status.status == 40)
+                if (status.status == (int)TaskStatus.Started)
                 {
                     status_name = "Started";
                 }
-                else if (status.status == 70)
+                else if (status.status == (int)TaskStatus.Done)
                 {
                     status_name = "Done";
                 }
-                else if (status.status == 35)
+                else if (status.status == (int)TaskStatus.NotStarted)
                 {
                     status_name = "Not Started";
                 }
-                else if (status.status == 55)
+                else if (status.status == (int)TaskStatus.NotDoable)
                 {
                     status_name = "Not Doable";
                 }
@@ -685,8 +677,6 @@ namespace SELMELIN.Api.Controllers
                 LoginInfo info = new LoginInfo();
                 JWTAuthenticationIdentity authenticationIdentity = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
                 List<CompanyPerson> person = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(authenticationIdentity.UserId);
-                List<POCOs.Tasks.TaskPendingMaterial> newMaterials = new List<POCOs.Tasks.TaskPendingMaterial>();
-                POCOs.Tasks.TaskPendingMaterial fileob = new POCOs.Tasks.TaskPendingMaterial();
 
                 if (datadto.store_id == 0)
                 {
@@ -707,7 +697,7 @@ namespace SELMELIN.Api.Controllers
                 info.name = authenticationIdentity.Name;
                 if (datadto.Materials != null)
                 {
-                    List<TaskActionSupportMaterialView> Materials = tasksService.insertNewPendingMaterialByApiss(datadto.Materials).Select(t => new POCOs.TaskActionSupportMaterialView
+                    List<TaskActionSupportMaterialView> Materials = tasksService.insertNewPendingMaterialByApi(datadto.Materials).Select(t => new POCOs.TaskActionSupportMaterialView
                     {
                        State=t.State,
                        file_extension=t.file_extension,
@@ -857,8 +847,6 @@ namespace SELMELIN.Api.Controllers
                 LoginInfo info = new LoginInfo();
                 JWTAuthenticationIdentity authenticationIdentity = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
                 List<CompanyPerson> person = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(authenticationIdentity.UserId);
-                List<POCOs.Tasks.TaskPendingMaterial> newMaterials = new List<POCOs.Tasks.TaskPendingMaterial>();
-                POCOs.Tasks.TaskPendingMaterial fileob = new POCOs.Tasks.TaskPendingMaterial();
                 if (datadto.store_id == 0)
                 {
                     datadto.store_id = Convert.ToInt32(storeidkey);
@@ -920,8 +908,6 @@ namespace SELMELIN.Api.Controllers
                 LoginInfo info = new LoginInfo();
                 JWTAuthenticationIdentity authenticationIdentity = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
                 List<CompanyPerson> person = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(authenticationIdentity.UserId);
-                List<POCOs.Tasks.TaskPendingMaterial> newMaterials = new List<POCOs.Tasks.TaskPendingMaterial>();
-                POCOs.Tasks.TaskPendingMaterial fileob = new POCOs.Tasks.TaskPendingMaterial();
 
                 if (datadto.store_id == 0)
                 {
@@ -943,7 +929,7 @@ namespace SELMELIN.Api.Controllers
                 info.name = authenticationIdentity.Name;
                 if (datadto.Materials != null)
                 {
-                    List<TaskActionSupportMaterialView> Materials = tasksService.insertNewPendingMaterialByApiss(datadto.Materials).Select(t => new POCOs.TaskActionSupportMaterialView
+                    List<TaskActionSupportMaterialView> Materials = tasksService.insertNewPendingMaterialByApi(datadto.Materials).Select(t => new POCOs.TaskActionSupportMaterialView
                     {
                         State = t.State,
                         file_extension = t.file_extension,
@@ -1066,7 +1052,6 @@ namespace SELMELIN.Api.Controllers
                 LoginInfo info = new LoginInfo();
                 JWTAuthenticationIdentity authenticationIdentity = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
                 List<CompanyPerson> person = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(authenticationIdentity.UserId);
-                List<POCOs.Tasks.TaskPendingMaterial> newMaterials = new List<POCOs.Tasks.TaskPendingMaterial>();
 
                 task.title = datadto.title;
                 task.description = datadto.description;
@@ -1157,8 +1142,8 @@ namespace SELMELIN.Api.Controllers
                 int storeId = Convert.ToInt32(storeidkey);
                 JWTAuthenticationIdentity authenticationIdentity = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
                 List<CompanyPerson> person = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(authenticationIdentity.UserId);
-                var task = tasksService.DeleteTaskCommentbyApi(Comment_id, person[0].company_id, authenticationIdentity.UserId);
-                return new { success = task, message = "Comment Delete Successfully" };
+                var deleted = tasksService.DeleteTaskCommentbyApi(Comment_id, person[0].company_id, authenticationIdentity.UserId);
+                return new { success = deleted, message = "Comment Delete Successfully" };
                 
                 }
             catch (Exception ex)
@@ -1199,14 +1184,12 @@ namespace SELMELIN.Api.Controllers
                 JWTAuthenticationIdentity authenticationIdentity = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
                 List<CompanyPerson> person = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(authenticationIdentity.UserId);
 
-                var parameters = Request.RequestUri.ParseQueryString();
-
                 string order_by = "deadline";
-                int from_status_id = 35;
-                int to_status_id = 40;
+                int from_status_id = (int)TaskStatus.NotStarted;
+                int to_status_id = (int)TaskStatus.Started;
                 string direction = "ASC";
-                int competion_type1 = 0;
-                int competion_type2 = 60;
+                int offset = 0;
+                int completion_type = 60;
                 string query_where = tasksService.ConstructWhereForTaskFiltres(myTasksFilters);
 
                 List<int> store_ids = new List<int>();
@@ -1217,7 +1200,7 @@ namespace SELMELIN.Api.Controllers
                     store_ids = Stores.Select(s => s.store_id).ToList();
                 }
 
-                var alltask_value = tasksService.GetAllTasksByStatus(person[0].person_id, person[0].company_id, from_status_id, to_status_id, order_by, direction, store_ids, query_where, competion_type2 , 20, competion_type1);
+                var alltask_value = tasksService.GetAllTasksByStatus(person[0].person_id, person[0].company_id, from_status_id, to_status_id, order_by, direction, store_ids, query_where, completion_type , 20, offset);
                 return alltask_value;
             }
             catch (Exception ex)
@@ -1234,19 +1217,16 @@ namespace SELMELIN.Api.Controllers
         [System.Web.Http.Route("api/v{version:apiVersion}/MyTasks/GetFile")]
         public HttpResponseMessage GetFile(string fileid)
         {
-            var parameters = Request.RequestUri.ParseQueryString();
-            var providedParam = fileid;
-
             try
             {
                 HttpResponseMessage result = new HttpResponseMessage();
-                var stream1 = filesService.GetImage(Convert.ToInt32(providedParam));
+                var stream = filesService.GetImage(Convert.ToInt32(fileid));
 
-                if (stream1 != null)
+                if (stream != null)
                 {
-                    result.Content = new StreamContent(stream1);
+                    result.Content = new StreamContent(stream);
                     result.Content.Headers.ContentType = new MediaTypeHeaderValue("image/jpg");
-                    result.Content.Headers.ContentLength = stream1.Length;
+                    result.Content.Headers.ContentLength = stream.Length;
                     return result;
                 }
                 return Request.CreateResponse(HttpStatusCode.NotFound);
@@ -1297,20 +1277,20 @@ namespace SELMELIN.Api.Controllers
                 JWTAuthenticationIdentity authenticationIdentity = Thread.CurrentPrincipal.Identity as JWTAuthenticationIdentity;
                 List<CompanyPerson> person = new CompanyManager(HttpContext.Current.GetOwinContext().Get<ApplicationDbContext>()).GetPersonCompanies(authenticationIdentity.UserId);
 
-                var vargetTasksForTeamWorkerNameValue = Request.RequestUri.ParseQueryString();
-                int statusFirst = Convert.ToInt32(vargetTasksForTeamWorkerNameValue["statusFirst"]);
-                int statusSecond = Convert.ToInt32(vargetTasksForTeamWorkerNameValue["statusSecond"]);
-                int currentFolder = Convert.ToInt32(vargetTasksForTeamWorkerNameValue["currentFolder"]);
-                string orderBy = vargetTasksForTeamWorkerNameValue["orderBy"];
-                string direction = vargetTasksForTeamWorkerNameValue["direction"];
-                int page_number = vargetTasksForTeamWorkerNameValue.Count == 0 ? 0 : Convert.ToInt32(vargetTasksForTeamWorkerNameValue["skipNumber"]);
+                var parameters = Request.RequestUri.ParseQueryString();
+                int statusFirst = Convert.ToInt32(parameters["statusFirst"]);
+                int statusSecond = Convert.ToInt32(parameters["statusSecond"]);
+                int currentFolder = Convert.ToInt32(parameters["currentFolder"]);
+                string orderBy = parameters["orderBy"];
+                string direction = parameters["direction"];
+                int offset = parameters.Count == 0 ? 0 : Convert.ToInt32(parameters["skipNumber"]);
                 bool filter_assign_by_me = false;
 
                
 
                 if (teamTasksFilters != null)
                 {
-                    filter_assign_by_me = teamTasksFilters.filter_assign_by_me == 1 ? true : false;
+                    filter_assign_by_me = teamTasksFilters.filter_assign_by_me == 1;
                 }
 
                 string query = tasksService.ConstructWhereForGroupedTeamTaskFiltres(teamTasksFilters, authenticationIdentity.UserId);
@@ -1321,7 +1301,7 @@ namespace SELMELIN.Api.Controllers
                     store_ids = Stores.Select(s => s.store_id).ToList<int>();
                 }
 
-               return tasksService.GetAllGroupedByRoleTeamTasksByStatus(authenticationIdentity.UserId, person[0].company_id, statusFirst, statusSecond, currentFolder, orderBy, direction, store_ids, query, 20, page_number, filter_assign_by_me);
+               return tasksService.GetAllGroupedByRoleTeamTasksByStatus(authenticationIdentity.UserId, person[0].company_id, statusFirst, statusSecond, currentFolder, orderBy, direction, store_ids, query, 20, offset, filter_assign_by_me);
             }
 
             catch (Exception ex)

@@ -134,7 +134,7 @@ namespace SELMELIN.Data.Services
         }
 
         /// <summary>Stores the files sent with a new task in files (FilesDb); record_id is the new file's id.</summary>
-        public List<TaskPendingMaterial> insertNewPendingMaterialByApiss(List<TaskPendingMaterial> materials)
+        public List<TaskPendingMaterial> insertNewPendingMaterialByApi(List<TaskPendingMaterial> materials)
         {
             foreach (var m in materials)
                 m.record_id = DataManager.Scalar<int>(filesConnString, filesProvider, "insert into files (file_name, file_data) values (@file_name, @file_data) returning file_id",
